@@ -1,0 +1,43 @@
+using UnityEngine;
+
+public class EnemyBody : MonoBehaviour 
+{
+	public GameObject enemyObject;
+	public EnemyController enemyController;
+	
+	// Use this for initialization
+	void Start() 
+	{
+		if (enemyObject != null)
+		{
+			enemyController = enemyObject.GetComponent<EnemyController>();
+		}
+	}
+	
+	// Update is called once per frame
+	void Update() 
+	{	
+	}
+	
+	private void WasHit(DamageInfo damageInfo)
+	{	
+		if (enemyController != null && damageInfo.damageEffect != null && enemyController.enemyModel != null)
+		{
+			Instantiate(damageInfo.damageEffect, damageInfo.hitPoint, enemyController.enemyModel.transform.rotation);
+		}
+		if (enemyController != null && !enemyController.IsInnocent() && enemyController.bloodSplatterEffect != null
+			&& enemyController.enemyModel != null)
+		{
+			Instantiate(enemyController.bloodSplatterEffect, damageInfo.hitPoint, enemyController.enemyModel.transform.rotation);
+		}
+		
+		if (enemyObject != null)
+		{
+			enemyObject.SendMessage("BodyWasHit", new DamageInfo(damageInfo));
+		}
+		else
+		{
+			Debug.Log("enemyObject not set");
+		}
+	}
+}
