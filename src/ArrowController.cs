@@ -17,6 +17,15 @@ using UnityEngine;
  	public const int DOWN_ARROW_RED = 7;
  	public const int NUM_ARROWS = 8;
  	
+ 	// What PlayerMovement points with: the white up and down arrows show the turn to the next
+ 	// target; the red ones blink towards the next enemy (left, right, above, below the view).
+ 	public const int POINT_UP = UP_ARROW_WHITE;
+ 	public const int POINT_DOWN = DOWN_ARROW_WHITE;
+ 	public const int POINT_UP_LEFT = LEFT_ARROW_RED;
+ 	public const int POINT_UP_RIGHT = RIGHT_ARROW_RED;
+ 	public const int POINT_RIGHT = UP_ARROW_RED;
+ 	public const int POINT_LEFT = DOWN_ARROW_RED;
+ 	
  	public Transform rightArrowWhite;
  	public Transform leftArrowWhite;
  	public Transform upArrowWhite;

@@ -271,13 +271,13 @@ public class CardController : MonoBehaviour {
 		}
 	}
 	
-	Card CreatePlayerCard(CardDef cardDef) {
+	DeadCard CreatePlayerCard(CardDef cardDef) {
 		if (cardDef != null)
 		{
 			GameObject cardObject = new GameObject();
 			cardObject.name = "Card";
 			
-			Card cardModel = cardObject.AddComponent(typeof(Card)) as Card;
+			DeadCard cardModel = cardObject.AddComponent(typeof(DeadCard)) as DeadCard;
 			cardModel.Definition = cardDef;
    			cardObject.transform.parent = Deck.transform;
 			cardModel.TryBuild();
@@ -293,13 +293,13 @@ public class CardController : MonoBehaviour {
 		return null;
 	}
 	
-	Card CreateEnemyCard(CardDef cardDef, GameObject parent) {
+	DeadCard CreateEnemyCard(CardDef cardDef, GameObject parent) {
 		if (cardDef != null)
 		{
 			GameObject cardObject = new GameObject();
 			cardObject.name = "Card";
 			
-			Card cardModel = cardObject.AddComponent(typeof(Card)) as Card;
+			DeadCard cardModel = cardObject.AddComponent(typeof(DeadCard)) as DeadCard;
 			cardModel.Definition = cardDef;
    			cardObject.transform.parent = parent.transform;
 			cardModel.TryBuild();

@@ -815,12 +815,12 @@ public class CharacterAnimationScript : MonoBehaviour
 	}
 
 	//this function creates the card
-	private Card CreateCard (CardDef cardDef)
+	private DeadCard CreateCard (CardDef cardDef)
 	{
 		if (cardDef != null && cardThrowPoint != null) {
 			GameObject go = new GameObject ();
 			go.name = "Card";
-			Card card = go.AddComponent (typeof(Card)) as Card;
+			DeadCard card = go.AddComponent (typeof(DeadCard)) as DeadCard;
 			card.Definition = cardDef;
 			card.TryBuild ();
 			go.transform.position = new Vector3 (cardThrowPoint.transform.position.x, cardThrowPoint.transform.position.y, cardThrowPoint.transform.position.z);

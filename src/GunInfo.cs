@@ -7,7 +7,8 @@ public class GunInfo : MonoBehaviour {
 	public enum GunType {
 		pistol,
 		shotgun,
-		rifle
+		rifle,
+		Holster
 	};	
 	
 	public GunType gunType;

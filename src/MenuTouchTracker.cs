@@ -66,7 +66,7 @@ public class MenuTouchTracker {
 			lastXPos = touchPositionX;
 			lastYPos = touchPositionY;
 			
-			touchEntitled = menuController.HandleTouchStarted(fingerId);
+			menuController.HandleTouchStarted(fingerId);
 			motionActive = true;
 		}
 		

@@ -62,13 +62,13 @@ public class RewardCardController : RewardController
         }
     }
 
-    Card CreateCard(CardDef cardDef)
+    DeadCard CreateCard(CardDef cardDef)
     {
         if (cardDef != null)
         {
             GameObject go = new GameObject();
             go.name = "Card";
-            Card card1 = go.AddComponent(typeof(Card)) as Card;
+            DeadCard card1 = go.AddComponent(typeof(DeadCard)) as DeadCard;
             card1.Definition = cardDef;
 
             // child of the deck

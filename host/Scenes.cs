@@ -1,0 +1,88 @@
+// The scene registry and the helpers the scene setups build with: objects, components, prefabs, blank art and NGUI's inspector-wired click delegates.
+using System;
+using UnityEngine;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		public static void Register()
+		{
+			EngineLoop.RegisterScene("Menu", Menu);
+		}
+
+		public static GameObject Obj(string name, GameObject parent = null, string tag = null)
+		{
+			GameObject go = new GameObject();
+			go.name = name;
+			if (tag != null) go.tag = tag;
+			if (parent != null) go.transform.SetParentLocal(parent.transform);
+			return go;
+		}
+
+		// An object kept out of the scene, copied into it by Instantiate.
+		public static GameObject Prefab(string name)
+		{
+			GameObject go = Obj(name);
+			go.prefab = true;
+			return go;
+		}
+
+		public static T Add<T>(this GameObject go, Action<T> set = null) where T : Component
+		{
+			T c = go.GetComponent<T>() ?? go.AddComponent<T>();
+			if (set != null) set(c);
+			return c;
+		}
+
+		public static GameObject Inactive(this GameObject go)
+		{
+			go.SetActive(false);
+			return go;
+		}
+
+		// Blank art and sound: named placeholders.
+		public static Texture2D Tex(string name) { return new Texture2D { name = name }; }
+		public static AudioClip Clip(string name) { return new AudioClip { name = name }; }
+
+		public static Animation Clips(this GameObject go, params object[] nameAndLength)
+		{
+			Animation anim = go.Add<Animation>();
+			for (int i = 0; i < nameAndLength.Length; i += 2) anim.AddClip((string)nameAndLength[i], Convert.ToSingle(nameAndLength[i + 1]));
+			return anim;
+		}
+
+		public static UILabel Label(string name, GameObject parent, string text = "")
+		{
+			return Obj(name, parent).Add<UILabel>(l => l.text = text);
+		}
+
+		// A button whose click runs a method of a script, as NGUI's UIButton wired in the inspector.
+		public static GameObject Button(string name, GameObject parent, MonoBehaviour target, string method)
+		{
+			GameObject button = Obj(name, parent);
+			button.Add<OnClickWire>(w => { w.target = target; w.method = method; });
+			return button;
+		}
+
+		// A button with the game's ButtonClickSensor, forwarding its click to the receiver.
+		public static GameObject SensorButton(string name, GameObject parent, GameObject receiver)
+		{
+			GameObject button = Obj(name, parent);
+			button.Add<ButtonClickSensor>(b => b.clickReceiver = receiver);
+			return button;
+		}
+
+		public static void OnChange(UIProgressBar slider, MonoBehaviour target, string method) { slider.onChange.Add(new EventDelegate(() => EngineLoop.Call(target, method, null, false))); }
+		public static void OnChange(UIToggle toggle, MonoBehaviour target, string method) { toggle.onChange.Add(new EventDelegate(() => EngineLoop.Call(target, method, null, false))); }
+	}
+
+	// Stand-in for NGUI's UIButton onClick list as the inspector wired it: the click runs the target's method.
+	public class OnClickWire : MonoBehaviour
+	{
+		public MonoBehaviour target;
+		public string method;
+
+		private void OnClick() { EngineLoop.Call(target, method, null, false); }
+	}
+}
