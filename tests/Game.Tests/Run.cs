@@ -1,0 +1,50 @@
+// Test helper: a fresh prefs file, the host's scenes, console output captured, and the host's input commands.
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	public static class Run
+	{
+		private static StringWriter output;
+
+		// Loads a scene with the given prefs lines (key<TAB>int|float|string<TAB>value) and captures what it prints.
+		public static void Scene(string name, params string[] prefs)
+		{
+			string file = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N") + ".prefs");
+			File.WriteAllLines(file, prefs);
+			Environment.SetEnvironmentVariable("GAME_PREFS", file);
+			PlayerPrefs.Load();
+			Time.timeScale = 1;
+			EngineLoop.quitRequested = false;
+			output = new StringWriter();
+			Console.SetOut(output);
+			Scenes.Register();
+			EngineLoop.RegisterScene("Empty", () => { });
+			EngineLoop.LoadScene(name);
+		}
+
+		public static void Input(params string[] lines)
+		{
+			foreach (string line in lines) Commands.Run(line);
+		}
+
+		// What was printed since the last call.
+		public static string Output()
+		{
+			string text = output.ToString();
+			output.GetStringBuilder().Clear();
+			return text;
+		}
+
+		public static T Find<T>(string name) where T : Component
+		{
+			return Commands.Find(name).GetComponent<T>();
+		}
+	}
+}
