@@ -17,6 +17,8 @@ namespace Host
 				Entry(info, "MM_MULTIPLAYER", "Multiplayer", false),
 				Entry(info, "MM_BOSS_BATTLE", "Boss Battle", false),
 				Entry(info, "MM_CHALLENGES", "Challenges", true),
+				Entry(info, "MM_SHOWDOWN", "Showdown", true),
+				Entry(info, "MM_GHOST_TOWN", "Ghost Town", true),
 			};
 
 			GameObject music = Obj("BackgroundMusic");
@@ -49,7 +51,9 @@ namespace Host
 			GameObject fader = Obj("FaderPanel");
 			fader.Clips("fadeIn", 1f, "fadeOut", 1f);
 			GameObject poster = Obj("WantedPoster");
-			poster.Add<WantedPoster>().wantedPosterRoot = Obj("WantedPosterRoot", poster).Inactive();
+			GameObject posterRoot = Obj("WantedPosterRoot", poster);
+			Label("WantedText", posterRoot, "WANTED");
+			poster.Add<WantedPoster>().wantedPosterRoot = posterRoot.Inactive();
 
 			GameObject dialogs = Obj("DialogController");
 			DialogController dialogController = Dialogs(dialogs);

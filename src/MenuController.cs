@@ -1638,7 +1638,7 @@ public class MenuController : MonoBehaviour
 	
 	public void OnBannerMinimized()
 	{
-		Debug.Log("On Banner Expanded");
+		Debug.Log("On Banner Minimized");
 		
 		PauseGame(false);
 	}
