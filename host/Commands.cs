@@ -146,6 +146,16 @@ namespace Host
 			EngineLoop.Send(target, "OnClick", null, false, SendMessageOptions.DontRequireReceiver);
 		}
 
+		// NGUI draws a widget only while it and the panels above it have some alpha.
+		private static bool Visible(Component c)
+		{
+			for (Transform t = c.transform; t != null; t = t.parent)
+			{
+				if (t.gameObject.components.OfType<UIRect>().Any(r => r.alpha <= 0)) return false;
+			}
+			return true;
+		}
+
 		// What the player sees and hears: the text of every active UILabel, GUIText and TextMesh, the clips that play and the sounds.
 		public static List<string> Screen()
 		{
@@ -155,7 +165,7 @@ namespace Host
 				foreach (Component c in o.components)
 				{
 					string text = c is UILabel ? ((UILabel)c).text : c is GUIText ? ((GUIText)c).text : c is TextMesh ? ((TextMesh)c).text : null;
-					if (!string.IsNullOrEmpty(text)) shown.Add(o.name + ": " + text);
+					if (!string.IsNullOrEmpty(text) && Visible(c)) shown.Add(o.name + ": " + text);
 					if (c is Animation)
 					{
 						foreach (AnimationState s in (Animation)c)

@@ -1,5 +1,7 @@
 // The scene registry and the helpers the scene setups build with: objects, components, prefabs, blank art and NGUI's inspector-wired click delegates.
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -9,6 +11,7 @@ namespace Host
 		public static void Register()
 		{
 			EngineLoop.RegisterScene("Menu", Menu);
+			EngineLoop.RegisterScene("DDDLevel3", () => Level());
 		}
 
 		public static GameObject Obj(string name, GameObject parent = null, string tag = null)
@@ -30,9 +33,27 @@ namespace Host
 
 		public static T Add<T>(this GameObject go, Action<T> set = null) where T : Component
 		{
-			T c = go.GetComponent<T>() ?? go.AddComponent<T>();
+			T c = go.GetComponent<T>();
+			if (c == null)
+			{
+				c = go.AddComponent<T>();
+				Serialized(c);
+			}
 			if (set != null) set(c);
 			return c;
+		}
+
+		// As a scene file gives them: a script's public strings, arrays and lists are empty, never null.
+		private static void Serialized(object script)
+		{
+			if (script.GetType().Assembly == typeof(GameObject).Assembly) return;
+			foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (f.GetValue(script) != null || f.IsInitOnly) continue;
+				if (f.FieldType == typeof(string)) f.SetValue(script, "");
+				else if (f.FieldType.IsArray) f.SetValue(script, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+				else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(script, Activator.CreateInstance(f.FieldType));
+			}
 		}
 
 		public static GameObject Inactive(this GameObject go)

@@ -594,6 +594,10 @@ public float getDefaultDifficulty()
     // Reference time for the hint timers in Update and for minHintDelay in ShowHintDialog.
     startTime = Time.time;
     
+    if (currentLevelPart > MAX_LEVEL_PART) //Defensive programming, just in case.
+    {
+      currentLevelPart = 1;
+    }
     if(screenTransitionController != null)
     {
     
@@ -733,10 +737,6 @@ public float getDefaultDifficulty()
     }
     ShowControlsButton();
 
-    if (currentLevelPart > MAX_LEVEL_PART) //Defensive programming, just in case.
-    {
-      currentLevelPart = 1;
-    }
     // StartLevelPart restores health, shows the GUI and starts movement; OnLevelStart then tells
     // the host the level has begun.
     StartLevelPart(currentLevelPart);

@@ -80,7 +80,7 @@ public class GunCylinder : MonoBehaviour {
 		
 		// fill empty cylinders with no bullets
 		if (bulletsLeft < capacity && bulletsLeft > 0) {
-			for (int ctr = bulletsLeft - 1; ctr < bullets.Length; ctr++) {
+			for (int ctr = bulletsLeft; ctr < bullets.Length; ctr++) {
 				GameObject bulletObject = bullets[ctr];
 				if (bulletObject != null) {
 					bulletObject.SetActive(false);
@@ -116,9 +116,9 @@ public class GunCylinder : MonoBehaviour {
 				(bulletNumber == capacity && rotationTotal < (capacity - 1) * rotateAmount)) {
 				if (rotationTotal > 360) {
 					rotationTotal = 360 - rotationTotal;
-					transform.Rotate(cylinderRotation, -1 * rotationTotal);
+					transform.Rotate(cylinderRotation, rotationTotal);
 				} else {
-					transform.Rotate(cylinderRotation, rotationTotal - finalRotationAmount);
+					transform.Rotate(cylinderRotation, finalRotationAmount - rotationTotal);
 					rotationTotal = finalRotationAmount;
 				}
 				bulletNumber += 1;

@@ -206,7 +206,7 @@ public class PlayerHealth : MonoBehaviour
 	private void Missed() {
 		if (missedSounds.Length > 0) {
 			int soundNumber = Random.Range (0, missedSounds.Length);
-			if (soundNumber < missedSounds.Length && soundNumber > 1) {
+			if (soundNumber < missedSounds.Length && soundNumber >= 0) {
 				StartCoroutine ("PlayMissedSound", soundNumber);
 			}
 		}

@@ -408,9 +408,9 @@ public class PlayerMovement : MonoBehaviour {
 					Vector3 closestPointOnTarget;
 
 					if (strafePosition < -1 * target.maxStrafeLeft) {
-						closestPointOnTarget = endPoint - (maxStrafeLeft / strafePosition) * (currentPoint - closestPointOnLine);
+						closestPointOnTarget = endPoint - (target.maxStrafeLeft / strafePosition) * (currentPoint - closestPointOnLine);
 					} else if (strafePosition > target.maxStrafeRight) {
-						closestPointOnTarget = endPoint + (maxStrafeRight / strafePosition) * (currentPoint - closestPointOnLine);
+						closestPointOnTarget = endPoint + (target.maxStrafeRight / strafePosition) * (currentPoint - closestPointOnLine);
 					} else {
 						closestPointOnTarget = endPoint + (currentPoint - closestPointOnLine);
 					}
