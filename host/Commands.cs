@@ -156,7 +156,7 @@ namespace Host
 			return true;
 		}
 
-		// What the player sees and hears: the text of every active UILabel, GUIText and TextMesh, the clips that play and the sounds.
+		// What the player sees and hears: the text of every active UILabel, GUIText and TextMesh, the clips that play, the music and the sounds played since the last look.
 		public static List<string> Screen()
 		{
 			List<string> shown = new List<string>();
@@ -173,7 +173,13 @@ namespace Host
 							if (s.playing) shown.Add(o.name + " plays " + s.name);
 						}
 					}
-					if (c is AudioSource && ((AudioSource)c).isPlaying) shown.Add(o.name + " sounds " + ((AudioSource)c).clip.name);
+					if (c is AudioSource)
+					{
+						AudioSource source = (AudioSource)c;
+						if (source.isPlaying) shown.Add(o.name + " sounds " + source.clip.name);
+						shown.AddRange(source.oneShots.Select(clip => o.name + " played " + clip));
+						source.oneShots.Clear();
+					}
 				}
 			}
 			return shown;

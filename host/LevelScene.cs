@@ -243,9 +243,13 @@ namespace Host
 				};
 				for (int i = 0; i < 2; i++) rig.parts[part][i].nextTarget = rig.parts[part][i + 1];
 			}
+			// Part 1 waits at the start and on the street, where the player may dodge.
+			rig.parts[0][1].startDelay = 10;
 			rig.parts[0][1].isStrafeEnabled = true;
 			rig.parts[0][1].maxStrafeLeft = 2;
 			rig.parts[0][1].maxStrafeRight = 2;
+			rig.parts[0][2].startDelay = 10;
+			rig.parts[0][2].turnIndicatorTarget = 45;
 			g.part1InitialTarget = rig.parts[0][0];
 			g.part2InitialTarget = rig.parts[1][0];
 			g.part3InitialTarget = rig.parts[2][0];

@@ -11,7 +11,7 @@ namespace AndroidStandIn
         /// <summary>Current reading in degrees, set by the host's `orient AZIMUTH PITCH ROLL`.</summary>
         public static float Azimuth, Pitch, Roll;
 
-        /// <summary>Tuning answers keyed by getter name (dampen values are divisors: each frame covers 1/dampen of the gap).</summary>
+        /// <summary>Tuning answers keyed by getter name (dampen values are divisors: each frame covers 1/dampen of the gap; the orientation adjust turns the camera from the sensor's -180 offset to face forward).</summary>
         public static readonly Dictionary<string, object> Settings = new Dictionary<string, object>
         {
             { "getPitchDampen", 3f },
@@ -23,7 +23,7 @@ namespace AndroidStandIn
             { "getMinOrientationChange", 2f },
             { "getMaxOrientationChange", 10f },
             { "getOrientationHistorySize", 5 },
-            { "getOrientationAdjust", 0f },
+            { "getOrientationAdjust", 180f },
         };
 
         static readonly NativeSensors one = new NativeSensors();
