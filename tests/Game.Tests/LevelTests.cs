@@ -5,6 +5,15 @@ using Xunit;
 
 namespace Game.Tests
 {
+	// Something in the line of fire that notes what the shot tells it.
+	public class Struck : MonoBehaviour
+	{
+		public System.Collections.Generic.List<string> got = new System.Collections.Generic.List<string>();
+		private void Hit() { got.Add("Hit"); }
+		private void BulletHit(RaycastHit hit) { got.Add("BulletHit"); }
+		private void WasHit(DamageInfo damage) { got.Add("WasHit " + damage.damageAmount); }
+	}
+
 	public class LevelTests
 	{
 		// The story level with the once-per-save screens already seen, unless prefs say otherwise.
@@ -86,6 +95,104 @@ namespace Game.Tests
 			Assert.Contains("Level Complete", Run.Output());
 			Run.Input("wait 2.5");
 			Assert.True(Shows("Music sounds RewardMusic"));
+		}
+
+		// Past the first hints, waiting at the start of part 1.
+		private static LevelRig Ready()
+		{
+			LevelRig rig = Level("HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1");
+			Run.Input("wait 2.5");
+			return rig;
+		}
+
+		private static Struck Thing(string tag, Vector3 position)
+		{
+			GameObject thing = Scenes.Obj(tag, null, tag);
+			thing.Add<BoxCollider>().size = new Vector3(2, 6, 1);
+			thing.transform.position = position;
+			return thing.Add<Struck>();
+		}
+
+		[Fact]
+		public void TiltingAndDraggingAimTheCamera()
+		{
+			LevelRig rig = Ready();
+			Transform camera = rig.camera.transform;
+			Run.Input("orient 0 30 0", "wait 1");
+			Assert.Equal(33f, camera.localEulerAngles.x, 0);
+			Run.Input("orient 20 30 0", "wait 1");
+			Assert.Equal(20f, camera.localEulerAngles.y, 0);
+			Run.Input("touch 1 began 640 400", "touch 1 moved 700 420", "touch 1 moved 760 440", "touch 1 ended 760 440", "wait 0.5");
+			Assert.InRange(camera.localEulerAngles.y, 35f, 50f);
+			Assert.InRange(camera.localEulerAngles.x, 20f, 30f);
+			float yaw = camera.localEulerAngles.y;
+			Run.Input("swipe 300 400 700 400 0.2", "wait 0.2");
+			float swiped = camera.localEulerAngles.y;
+			Assert.True(swiped > yaw + 20);
+			Run.Input("wait 1");
+			Assert.True(camera.localEulerAngles.y > swiped + 5);
+		}
+
+		[Fact]
+		public void ATapFiresAlongTheAimAndTheHitIsToldByItsTag()
+		{
+			LevelRig rig = Ready();
+			GunCylinder cylinder = rig.camera.GetComponentsInChildren<GunCylinder>()[0];
+			Struck target = Thing("Target", new Vector3(0, 0.8f, 8));
+			Run.Input("touch 0 began 640 360", "wait 0.6", "touch 0 ended 640 360");
+			Assert.Empty(target.got);
+			Run.Input("tap 640 360");
+			Assert.Equal(new[] { "Hit", "BulletHit" }, target.got);
+			Assert.True(rig.camera.transform.Find("GunRotatePoint/peacmaker/MuzzleFlash").gameObject.activeSelf);
+			Assert.Equal(5, cylinder.getBulletsLeft());
+			Assert.Contains("PlayerCamera played Gunshot", Commands.Screen());
+			Run.Input("wait 0.3");
+			Assert.Equal(60f, cylinder.transform.localEulerAngles.z, 1);
+			Object.Destroy(target.gameObject);
+			Struck cowboy = Thing("cowboyPart", new Vector3(0, 0.8f, 8));
+			Run.Input("wait 0.1", "tap 640 360", "wait 0.3");
+			Assert.Equal(new[] { "WasHit 1" }, cowboy.got);
+			Object.Destroy(cowboy.gameObject);
+			Run.Input("orient 0 40 0", "wait 1", "tap 640 360");
+			Assert.NotNull(Commands.Find("DirtHit(Clone)"));
+			Assert.Equal(3, cylinder.getBulletsLeft());
+		}
+
+		[Fact]
+		public void AnEmptyGunClicksHintsToReloadThenFlashesTheReloadMessage()
+		{
+			LevelRig rig = Ready();
+			for (int i = 0; i < 6; i++) Run.Input("tap 640 360", "wait 0.3");
+			Run.Output();
+			Commands.Screen();
+			Run.Input("tap 640 360", "wait 0.3");
+			Assert.Contains("PlayerCamera played EmptyGun", Commands.Screen());
+			Assert.True(Shows("DialogText: Out of bullets: tip the phone down to reload"));
+			Run.Input("click DialogOkButton", "tap 640 360", "wait 0.1");
+			Assert.True(Shows("ReloadText: Tip the phone down to reload"));
+			Assert.Contains("activity: recordAnalytics(Reload, ReloadMessage)", Run.Output());
+		}
+
+		[Fact]
+		public void TippingThePhoneDownOpensTheCylinderLoadsEachBulletAndTippingBackClosesIt()
+		{
+			LevelRig rig = Ready();
+			GunCylinder cylinder = rig.camera.GetComponentsInChildren<GunCylinder>()[0];
+			for (int i = 0; i < 3; i++) Run.Input("tap 640 360", "wait 0.3");
+			Assert.Equal(3, cylinder.getBulletsLeft());
+			Run.Input("orient 0 80 0", "wait 0.1");
+			Assert.Equal(3, cylinder.getBulletsLeft());
+			Run.Input("wait 0.2");
+			Assert.Equal(4, cylinder.getBulletsLeft());
+			Run.Input("wait 0.1");
+			Assert.Equal(5, cylinder.getBulletsLeft());
+			Run.Input("wait 0.5");
+			Assert.True(cylinder.isOpen());
+			Assert.Equal(6, cylinder.getBulletsLeft());
+			Assert.True(cylinder.allBullets.activeSelf);
+			Run.Input("orient 0 0 0", "wait 1.5");
+			Assert.True(cylinder.isClosed());
+			Assert.False(cylinder.allBullets.activeSelf);
 		}
 	}
 }

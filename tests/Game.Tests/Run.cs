@@ -21,6 +21,7 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_PREFS", file);
 			PlayerPrefs.Load();
 			Time.timeScale = 1;
+			AndroidStandIn.NativeSensors.Azimuth = AndroidStandIn.NativeSensors.Pitch = AndroidStandIn.NativeSensors.Roll = 0;
 			EngineLoop.quitRequested = false;
 			output = new StringWriter();
 			Console.SetOut(output);
