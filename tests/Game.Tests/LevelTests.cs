@@ -98,9 +98,9 @@ namespace Game.Tests
 		}
 
 		// Past the first hints, waiting at the start of part 1.
-		private static LevelRig Ready()
+		private static LevelRig Ready(params string[] prefs)
 		{
-			LevelRig rig = Level("HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1");
+			LevelRig rig = Level(new[] { "HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1" }.Concat(prefs).ToArray());
 			Run.Input("wait 2.5");
 			return rig;
 		}
@@ -193,6 +193,58 @@ namespace Game.Tests
 			Run.Input("orient 0 0 0", "wait 1.5");
 			Assert.True(cylinder.isClosed());
 			Assert.False(cylinder.allBullets.activeSelf);
+		}
+
+		[Fact]
+		public void TouchingTheBottomStripDodgesWithinTheLegsLimits()
+		{
+			LevelRig rig = Ready();
+			Run.Input("wait 12.5");
+			Run.Output();
+			Run.Input("touch 0 began 512 30", "wait 1");
+			Assert.Equal(-2f, rig.body.transform.position.x, 0);
+			Assert.Contains("activity: vibrateStrafe()", Run.Output());
+			Run.Input("touch 0 ended 512 30", "wait 0.5");
+			float x = rig.body.transform.position.x;
+			Run.Input("wait 0.5");
+			Assert.Equal(x, rig.body.transform.position.x);
+
+			rig = Ready("VibrationsEnabled\tint\t0");
+			Run.Input("wait 12.5", "touch 0 began 512 30", "wait 1", "touch 0 ended 512 30");
+			Assert.Equal(-2f, rig.body.transform.position.x, 0);
+			Assert.DoesNotContain("vibrateStrafe", Run.Output());
+		}
+
+		[Fact]
+		public void HitsLowerHealthAndDeathBringsTheGameOverScreenWhoseButtonsRestartOrLeave()
+		{
+			LevelRig rig = Ready();
+			PlayerHealth health = rig.camera.GetComponent<PlayerHealth>();
+			Run.Input("send PlayerCamera BodyWasHit", "wait 0.6");
+			Assert.Equal(36.333f / 37.333f, health.GetHealthPercentage(), 3);
+			Assert.Contains("activity: vibrateHit()", Run.Output());
+			Run.Input("send PlayerCamera HeadWasHit", "send PlayerCamera MeleeHit", "wait 0.6");
+			Assert.Equal(33.333f / 37.333f, health.GetHealthPercentage(), 3);
+			Assert.True(GameObject.FindGameObjectWithTag("GUI").transform.Find("HealthBarPanel/HealthRed").localScale.y > 0);
+			Commands.Screen();
+			Run.Input("send PlayerCamera Missed", "wait 0.6");
+			Assert.Contains(Commands.Screen(), s => s.StartsWith("PlayerCamera played Ricochet"));
+			for (int i = 0; i < 34; i++) Run.Input("send PlayerCamera BodyWasHit");
+			Run.Input("wait 0.6");
+			Assert.True(health.IsDead());
+			Run.Input("wait 3.9");
+			Assert.False(Shows("GameOverText: Game Over"));
+			Run.Input("wait 0.2");
+			Assert.True(Shows("GameOverText: Game Over"));
+			Assert.Contains("activity: recordAnalytics(GameOver, DDDLevel3_Good Intentions, Gyro, 0)", Run.Output());
+			Run.Input("click RestartButton", "wait 3.1");
+			Assert.Contains("scene: DDDLevel3 loaded", Run.Output());
+
+			rig = Ready();
+			for (int i = 0; i < 38; i++) Run.Input("send PlayerCamera BodyWasHit");
+			Run.Input("wait 4.6", "click MenuButton", "wait 3.1");
+			string output = Run.Output();
+			Assert.Contains("activity: onLevelEnd()\nactivity: onExitGame()\nactivity: ShowLoadProgressBar(True)\nShow Interstitial\nactivity: showInterstitial()\nscene: Menu loaded", output);
 		}
 	}
 }
