@@ -250,6 +250,7 @@ namespace Host
 			rig.parts[0][1].maxStrafeRight = 2;
 			rig.parts[0][2].startDelay = 10;
 			rig.parts[0][2].turnIndicatorTarget = 45;
+			rig.parts[0][2].hintDialogToShow = "HandSwipeRight";
 			rig.parts[0][2].maxStrafeLeft = 2;
 			rig.parts[0][2].maxStrafeRight = 2;
 			g.part1InitialTarget = rig.parts[0][0];

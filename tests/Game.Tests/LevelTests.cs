@@ -246,5 +246,49 @@ namespace Game.Tests
 			string output = Run.Output();
 			Assert.Contains("activity: onLevelEnd()\nactivity: onExitGame()\nactivity: ShowLoadProgressBar(True)\nShow Interstitial\nactivity: showInterstitial()\nscene: Menu loaded", output);
 		}
+
+		[Fact]
+		public void EscapePausesAndTheScreensSaveTheirSettingsAndHandThemOn()
+		{
+			LevelRig rig = Ready();
+			Run.Input("key Escape", "wait 0.4");
+			Assert.Equal(1f, Time.timeScale);
+			Run.Input("wait 0.2");
+			Assert.Equal(0f, Time.timeScale);
+			Run.Input("click OptionsButton", "wait 1.5");
+			Run.Input("slider SoundVolumeSlider 0.4", "slider MusicVolumeSlider 0.5", "toggle VibrationToggle false", "slider DifficultySlider 0.9", "toggle ShowFPSToggle true");
+			Assert.Equal(0.4f, AudioListener.volume);
+			Assert.Equal(0.5f * 0.45f, Run.Find<AudioSource>("Music").volume, 3);
+			Assert.Equal(16f, rig.camera.GetComponent<PlayerHealth>().GetInitialHealth(), 3);
+			Assert.True(rig.guiController.fpsDisplay.activeSelf);
+			Run.Input("click OptionsBackButton", "wait 1.5", "click ControlsButton", "wait 1.5");
+			Run.Input("slider TouchSensitivitySlider 0.8", "toggle MotionAimingToggle false", "click CalibrationButton", "wait 1.5");
+			Run.Input("slider PitchSlider 0.7", "slider RollSlider 0.6", "slider OrientationSlider 0.3", "toggle OrientationToggle false", "click StartCalibrationButton", "wait 5");
+			string output = Run.Output();
+			Assert.Contains("activity: setOrientationSensitivity(0.3)", output);
+			Assert.Contains("activity: startSensorCalibration()", output);
+			string[] saved = { "SoundVolume = 0.4", "MusicVolume = 0.5", "VibrationsEnabled = 0", "ShowFPS = 1", "TouchSensitivity = 0.8", "MotionControlsEnabled = 0", "PitchSensitivity = 0.7", "RollSensitivity = 0.6", "OrientationSensitivity = 0.3", "OrientationEnabled = 0" };
+			Assert.Empty(saved.Except(PlayerPrefs.Lines()));
+			Run.Input("click CalibrationBackButton", "wait 1.5", "click ControlsBackButton", "wait 1.5", "click ResumeButton", "wait 0.1");
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void TheControlButtonInfoAndTheRecenterAndSwipeHelpShowOncePerSave()
+		{
+			Run.Scene("DDDLevel3", "HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1");
+			for (int run = 0; run < 2; run++)
+			{
+				Run.Input("wait 1.9");
+				Assert.Equal(run == 0, Shows("InfoText: Tap the controls button to change how you aim"));
+				Assert.Equal(run == 0 ? 0f : 1f, Time.timeScale);
+				Run.Input("click InfoOkButton", "wait 0.1", "orient 90 0 0", "wait 9");
+				Assert.Equal(run == 0, Shows("SwipeLabel: swipe to recenter aim"));
+				Run.Input("orient 0 0 0", "wait 13");
+				Assert.Equal(run == 0, Shows("SwipeLabel: swipe to turn"));
+				EngineLoop.LoadScene("DDDLevel3");
+			}
+			Assert.Empty(new[] { "ControlsButtonInfoShown = 1", "RecenterHelpShown = 1", "SwipeRightHintShown = 1" }.Except(PlayerPrefs.Lines()));
+		}
 	}
 }
