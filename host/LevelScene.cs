@@ -160,6 +160,7 @@ namespace Host
 
 			// The player rig: the body rides the rail; its camera child aims, fires and takes hits.
 			GameObject body = rig.body = Obj("FirstPersonController", null, "player");
+			body.layer = 2;
 			body.Add<CharacterController>();
 			GameObject foot = Obj("Foot", body);
 			foot.transform.localPosition = new Vector3(0, -1, 0);

@@ -11,7 +11,7 @@ namespace Host
 		public static void Register()
 		{
 			EngineLoop.RegisterScene("Menu", Menu);
-			EngineLoop.RegisterScene("DDDLevel3", () => Level());
+			EngineLoop.RegisterScene("DDDLevel3", () => StoryEnemies(Level()));
 		}
 
 		public static GameObject Obj(string name, GameObject parent = null, string tag = null)

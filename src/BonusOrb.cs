@@ -23,6 +23,7 @@ public class BonusOrb : MonoBehaviour {
 
 	bool isFlying = false;
 	float flyTime;
+	float showTime;
 	float flyDuration;
 	/// <summary>
 	/// Units per second. The flight duration is distance / flySpeed, so a target 30 units away
@@ -70,8 +71,8 @@ public class BonusOrb : MonoBehaviour {
 	void Update () {
 		if(orbScale < 1) {
 			// Mathf.Lerp clamps its factor, so the scale stops at 1 once a full FADE_IN_TIME has
-			// passed since flyTime.
-			orbScale = Mathf.Lerp(0.001f,1,(Time.time - flyTime) / FADE_IN_TIME);
+			// passed since showTime.
+			orbScale = Mathf.Lerp(0.001f,1,(Time.time - showTime) / FADE_IN_TIME);
 			if(orbModelObject != null) { orbModelObject.transform.localScale = new Vector3(initXScale * orbScale, initYScale * orbScale, initZScale * orbScale); }
 		}
 
@@ -120,6 +121,7 @@ public class BonusOrb : MonoBehaviour {
 	public void ShowOrb(GameObject orbPrefab, Vector3 sourcePosition) {
 		this.orbPrefab = orbPrefab;
 		transform.position = sourcePosition;
+		showTime = Time.time;
 
 		if(orbModelObject != null) {
 			orbModelObject.SetActive(true);

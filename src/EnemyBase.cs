@@ -195,11 +195,11 @@ public class EnemyBase : MonoBehaviour
 				
 				if (!respawn)
 				{
-					Transform basePositionTransform = null;
+					Transform basePositionTransform = gameObject.transform;
 					
 					if (basePosition != null)
 					{
-						basePositionTransform = gameObject.transform;
+						basePositionTransform = basePosition;
 					}
 					
 					Quaternion instanceRotation = basePositionTransform.rotation;

@@ -100,6 +100,7 @@ public class ProjectileController : MonoBehaviour
             float yOffset = Random.Range(-1 * RandomPositionRange, RandomPositionRange);
             float zOffset = Random.Range(-1 * RandomPositionRange, RandomPositionRange);
             float rotationOffset = Random.Range(-1 * RotationOffsetRange, RotationOffsetRange);
+            Vector3 launcherPosition = transform.position;
 
             transform.Translate(new Vector3(xOffset, yOffset, zOffset));
             transform.LookAt(targetPosition);
@@ -109,7 +110,7 @@ public class ProjectileController : MonoBehaviour
             rotations[i] = new Quaternion(transform.rotation.x, transform.rotation.y, transform.rotation.z,
                                           transform.rotation.w);
 
-            transform.Translate(new Vector3(-1 * xOffset, -1 * yOffset, -1 * zOffset));
+            transform.position = launcherPosition;
             transform.Rotate(new Vector3(0, -1 * rotationOffset, 0));
         }
 
