@@ -45,13 +45,15 @@ namespace Game.Tests
 			Assert.True(Shows("PartTitle: Death Alley"));
 			Run.Input("wait 2.4");
 			string output = Run.Output();
-			foreach (string call in new[] { "nativeCodeAvailable()", "isLowPowerDevice()", "isGyroscopeAvailable()", "getMemoryClass()", "onStartGame(False)", "onLevelStart()", "ShowLoadProgressBar(False)", "recordOneTimeUserMetric(MT-Part2Start)" })
+			foreach (string call in new[] { "nativeCodeAvailable()", "isLowPowerDevice()", "isGyroscopeAvailable()", "getMemoryClass()", "onStartGame(False)", "onLevelStart()", "ShowLoadProgressBar(False)" })
 			{
 				Assert.Contains("activity: " + call, output);
 			}
 			Assert.Equal(1f, rig.guiController.scorePanel.alpha);
 			Assert.Equal(100f, rig.body.transform.position.x, 1);
 			Assert.Equal(2, rig.guiController.GetCurrentLevelPart());
+			Run.Input("wait 1");
+			Assert.Contains("activity: recordOneTimeUserMetric(MT-Part2Start)", Run.Output());
 
 			// A saved part past the last starts part 1, and says so.
 			Level("LevelPart\tint\t4");
