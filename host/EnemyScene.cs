@@ -103,7 +103,7 @@ namespace Host
 			GameObject at = Obj(name);
 			at.transform.position = position;
 			at.transform.eulerAngles = new Vector3(0, facing, 0);
-			return at.Add<T>(b => { b.enemyObject = enemy; b.target = rig.camera.transform; b.drawGunDistance = 10; });
+			return at.Add<T>(b => { b.enemyObject = enemy; b.target = rig.camera.transform; b.drawGunDistance = 10; b.instantiateEnemyDistance = 40; });
 		}
 
 		// The story level's enemies: part 2 meets gunmen on its legs, part 3 the coffins and skeletons.
@@ -155,6 +155,40 @@ namespace Host
 			charger.deactivateTargetDistance = 30;
 			charger.drawGunDistance = 0;
 			lot.enemiesToKill = new[] { charger.gameObject };
+
+			// Part 3: a coffin that opens on a skeleton, a wave of gunmen on the hill, a skeleton decoy by the corner.
+			PlayerMovementTarget[] part3 = rig.parts[2];
+			part3[0].startDelay = 2;
+			GameObject coffin = Obj("Coffin");
+			coffin.transform.position = new Vector3(203, 0, 12);
+			coffin.Clips("vibrate", 0.4f, "open", 1f, "close", 1f);
+			CoffinAnimation ambush = coffin.Add<CoffinAnimation>(c => { c.activateDistance = 12; c.shakeSound = Clip("CoffinShake"); c.openSound = Clip("CoffinOpen"); });
+			EnemyBase skeleton = Base<EnemyBase>("SkeletonBase", new Vector3(203, 0, 12), 225, kit.skeleton, rig);
+			skeleton.instantiateEnemyDistance = 0.5f;
+			skeleton.activateTargetDistance = 20;
+			skeleton.drawGunOnActivate = true;
+			ambush.activateWhenOpened = new[] { skeleton.gameObject };
+			GameObject wave = Obj("Wave");
+			Randomizer first = wave.Add<Randomizer>(r => { r.numberOfObjectsToEnable = 3; r.maxSimultaneousObjects = 2; });
+			first.randomObjects = new GameObject[3];
+			for (int i = 0; i < 3; i++) first.randomObjects[i] = WaveBase("WaveBase" + (i + 1), new Vector3(204 + 4 * i, 0, 30), wave, kit, rig);
+			GameObject wave2 = Obj("Wave2");
+			first.nextRandomizer = wave2.Add<Randomizer>(r => { r.randomObjects = new[] { WaveBase("WaveBase4", new Vector3(208, 0, 32), wave2, kit, rig).Inactive() }; });
+			part3[2].enemiesToKill = new[] { skeleton.gameObject, wave };
+			GameObject decoy = Obj("SkeletonDecoy", null, "cowboyPart");
+			decoy.transform.position = new Vector3(206, 1, 17);
+			decoy.Add<BoxCollider>().size = new Vector3(0.6f, 2, 0.4f);
+			decoy.Add<SkeletonBody>();
+		}
+
+		private static GameObject WaveBase(string name, Vector3 position, GameObject wave, EnemyKit kit, LevelRig rig)
+		{
+			EnemyBase member = Base<EnemyBase>(name, position, 200, kit.thug, rig);
+			member.transform.SetParentLocal(wave.transform);
+			member.drawGunOnActivate = true;
+			member.activateTargetDistance = 20;
+			member.deactivateTargetDistance = 30;
+			return member.gameObject;
 		}
 	}
 }
