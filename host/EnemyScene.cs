@@ -129,6 +129,7 @@ namespace Host
 			alley.enemiesToKill = new[] { gunman.gameObject };
 			EnemyBase bystander = Base<EnemyBase>("BystanderBase", new Vector3(97, 0, 9), 135, kit.thug, rig);
 			bystander.enemyType = EnemyController.EnemyType.bystander;
+			bystander.destroyOnDeactivate = true;
 			EnemyMoveToTargetBase walker = Base<EnemyMoveToTargetBase>("WalkerBase", new Vector3(104, 0, 34), 180, kit.thug, rig);
 			walker.moveTarget = Obj("WalkerStop").transform;
 			walker.moveTarget.position = new Vector3(103, 0, 24);
@@ -149,6 +150,7 @@ namespace Host
 			strafer.activateTargetDistance = 12;
 			part2[2].enemiesToKill = new[] { walker.gameObject, strafer.gameObject };
 			EnemyChargePlayerBase charger = Base<EnemyChargePlayerBase>("ChargerBase", new Vector3(120, 0, 34), 225, kit.thug, rig);
+			charger.instantiateEnemyDistance = 17;
 			charger.moveSpeed = 2;
 			charger.stopDistance = 2;
 			charger.activateTargetDistance = 20;

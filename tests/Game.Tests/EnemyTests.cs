@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Notes what the object messenger relays.
+	public class Listener : ObjectMessageInterface
+	{
+		public List<string> heard = new List<string>();
+		public void OnObjectMessage(GameObject transmitter, int messageCode, string messageString) { heard.Add(transmitter.name + " " + messageCode); }
+	}
+
+	public class EnemyTests
+	{
+		private static PlayerHealth Story(int part)
+		{
+			Run.Scene("DDDLevel3", "ControlsButtonInfoShown\tint\t1", "RecenterHelpShown\tint\t1", "HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1", "LevelPart\tint\t" + part);
+			return GameObject.FindGameObjectWithTag("MainCamera").GetComponent<PlayerHealth>();
+		}
+
+		private static EnemyBase Base(string name) { return Commands.Find(name).GetComponent<EnemyBase>(); }
+
+		private static string ArmState(EnemyController enemy)
+		{
+			int hash = enemy.enemyModel.GetComponent<Animator>().GetCurrentAnimatorStateInfo(1).nameHash;
+			return hash == Animator.StringToHash("RightArm.Aim") ? "Aim" : "Holster";
+		}
+
+		private static void Kill(string baseName) { Base(baseName).GetEnemyController().BodyWasHit(new DamageInfo(5)); }
+
+		private static bool Shows(string text) { return Commands.Screen().Contains(text); }
+
+		[Fact]
+		public void TheGunmanAppearsAtItsBaseDrawsAndShootsHittingOrMissingThePlayer()
+		{
+			PlayerHealth health = Story(2);
+			EnemyBase gunman = Base("GunmanBase");
+			Assert.Null(gunman.GetEnemyController());
+			Run.Input("wait 0.5");
+			EnemyController enemy = gunman.GetEnemyController();
+			Assert.Equal(new Vector3(100, 0, 13), enemy.enemyModel.transform.position);
+			Assert.Equal("Holster", ArmState(enemy));
+			Run.Input("wait 3.5");
+			Assert.Contains("EnemyThug(Clone) played EnemyActivate", Commands.Screen());
+			Assert.Equal("Aim", ArmState(enemy));
+			enemy.aimError = 0;
+			Run.Input("wait 3");
+			Assert.True(health.GetHealthPercentage() < 1);
+			enemy.aimError = 20;
+			Commands.Screen();
+			Run.Input("wait 4");
+			Assert.Contains(Commands.Screen(), s => s.StartsWith("PlayerCamera played Ricochet"));
+		}
+
+		[Fact]
+		public void AQuickHeadShotKillScoresItsBonusHealsByOrbsAndIsReported()
+		{
+			PlayerHealth health = Story(2);
+			Listener listener = new Listener();
+			Run.Input("wait 0.1");
+			ObjectMessenger.GetObjectMessenger().RegisterReceiver(listener, Commands.Find("GunmanBase"));
+			Run.Input("wait 0.1", "orient 0 -4.68 0", "wait 3.9", "tap 640 360", "send PlayerCamera BodyWasHit", "send PlayerCamera BodyWasHit", "wait 0.6");
+			Assert.True(Shows("PointsText(Clone): Head Shot!\n$250"));
+			Assert.True(Shows("ScoreText: $250"));
+			Assert.Contains("activity: UnlockAchievement(ACHIEVEMENT_2)", Run.Output());
+			Assert.Equal(1, GameObject.FindGameObjectWithTag("GUI").GetComponent<GUIController>().GetEnemiesKilled());
+			float hurt = health.GetHealthPercentage();
+			Run.Input("wait 2.5");
+			Assert.True(health.GetHealthPercentage() > hurt);
+			Assert.Equal(new[] { "GunmanBase 1" }, listener.heard);
+
+		}
+
+		[Fact]
+		public void ShootingABystanderWhoNeverDrawsCostsAndHints()
+		{
+			Story(2);
+			Run.Input("wait 0.1", "orient -22.9 -1.35 0", "wait 4.1", "tap 640 360", "wait 0.1");
+			Assert.True(Shows("PointsText(Clone): Innocent!\n-$100"));
+			Assert.True(Shows("DialogText: Don't shoot a cowboy who hasn't drawn"));
+			Assert.False(Base("BystanderBase").GetEnemyController().IsDead());
+		}
+
+		[Fact]
+		public void AKillPaysByTheTimeSinceTheDraw()
+		{
+			Story(2);
+			Run.Input("wait 4");
+			Kill("GunmanBase");
+			EnemyController walker = Base("WalkerBase").GetEnemyController();
+			EnemyController strafer = Base("StraferBase").GetEnemyController();
+			while (ArmState(walker) != "Aim") Run.Input("wait 0.1");
+			Run.Input("wait 3");
+			walker.BodyWasHit(new DamageInfo(5));
+			Assert.True(Shows("PointsText(Clone): Reward\n$100"));
+			while (ArmState(strafer) != "Aim") Run.Input("wait 0.1");
+			Run.Input("wait 5.1");
+			strafer.BodyWasHit(new DamageInfo(5));
+			Assert.True(Shows("PointsText(Clone): Reward\n$50"));
+		}
+
+		[Fact]
+		public void TheDownArrowMarksTheNextEnemyWhileThePlayerWaits()
+		{
+			Story(2);
+			Run.Input("wait 4");
+			Transform gunmanText = Base("GunmanBase").GetEnemyController().enemyModel.transform.Find("PointsTextPos");
+			Assert.Equal("DownArrow(Clone)", gunmanText.GetChild(0).name);
+			Kill("GunmanBase");
+			Run.Input("wait 0.1");
+			Assert.Equal(0, gunmanText.childCount);
+			Run.Input("wait 6");
+			Assert.Single(EngineLoop.Live<Transform>(), t => t.name == "DownArrow(Clone)");
+		}
+
+		[Fact]
+		public void WalkerStopsAndHandsOnStraferPacesChargerClawsAndThePoolRecyclesTheBystander()
+		{
+			Story(2);
+			Run.Input("wait 4");
+			Kill("GunmanBase");
+			EnemyController bystander = Base("BystanderBase").GetEnemyController();
+			Transform strafer = Base("StraferBase").GetEnemyController().enemyModel.transform;
+			float left = 100, right = 0;
+			for (int i = 0; i < 60; i++)
+			{
+				Run.Input("wait 0.2");
+				left = Mathf.Abs(strafer.position.x) < left ? strafer.position.x : left;
+				right = strafer.position.x > right ? strafer.position.x : right;
+			}
+			Assert.True(left <= 94.5f && right >= 97.5f);
+			Assert.Equal(23.7f, Base("WalkerBase").GetEnemyController().enemyModel.transform.position.z, 0);
+			Assert.NotNull(Base("WalkerCoverBase").GetEnemyController());
+			Kill("WalkerBase");
+			Kill("StraferBase");
+			Run.Input("wait 3");
+			Commands.Screen();
+			Run.Input("wait 5");
+			Assert.Same(bystander, Base("ChargerBase").GetEnemyController());
+			List<string> shown = Commands.Screen();
+			Assert.Contains("EnemyThug(Clone) played Claws", shown);
+			Assert.Contains(shown, s => s.StartsWith("PlayerCamera played Hit"));
+		}
+	}
+}
