@@ -173,9 +173,9 @@ namespace Host
 			GameObject wave = Obj("Wave");
 			Randomizer first = wave.Add<Randomizer>(r => { r.numberOfObjectsToEnable = 3; r.maxSimultaneousObjects = 2; });
 			first.randomObjects = new GameObject[3];
-			for (int i = 0; i < 3; i++) first.randomObjects[i] = WaveBase("WaveBase" + (i + 1), new Vector3(204 + 4 * i, 0, 30), wave, kit, rig);
+			for (int i = 0; i < 3; i++) first.randomObjects[i] = WaveBase("WaveBase" + (i + 1), new Vector3(200 + 4 * i, 0, 28), wave, kit, rig);
 			GameObject wave2 = Obj("Wave2");
-			first.nextRandomizer = wave2.Add<Randomizer>(r => { r.randomObjects = new[] { WaveBase("WaveBase4", new Vector3(208, 0, 32), wave2, kit, rig).Inactive() }; });
+			first.nextRandomizer = wave2.Add<Randomizer>(r => { r.randomObjects = new[] { WaveBase("WaveBase4", new Vector3(204, 0, 30), wave2, kit, rig).Inactive() }; });
 			part3[2].enemiesToKill = new[] { skeleton.gameObject, wave };
 			GameObject decoy = Obj("SkeletonDecoy", null, "cowboyPart");
 			decoy.transform.position = new Vector3(206, 1, 17);

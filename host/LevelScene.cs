@@ -272,6 +272,7 @@ namespace Host
 				case "HINT_RELOAD": return "Out of bullets: tip the phone down to reload";
 				case "HINT_INNOCENTS": return "Don't shoot a cowboy who hasn't drawn";
 				case "HINT_DEAD_CARDS": return "Dead cards call down lightning";
+				case "HINT_SKELETONS": return "Skeletons are already dead: save your bullets";
 				default: return id;
 			}
 		}

@@ -144,5 +144,46 @@ namespace Game.Tests
 			Assert.Contains("EnemyThug(Clone) played Claws", shown);
 			Assert.Contains(shown, s => s.StartsWith("PlayerCamera played Hit"));
 		}
+
+		[Fact]
+		public void WavesFillUpToTheirLimitRefillAsEnemiesDieThenHandOnWhileTheRailWaits()
+		{
+			Story(3);
+			Randomizer wave = Commands.Find("Wave").GetComponent<Randomizer>();
+			Run.Input("wait 8");
+			Assert.Equal(2, wave.GetActiveObjects());
+			Assert.Equal(2, Commands.Find("Wave").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+			Kill("SkeletonBase");
+			for (int killed = 0; killed < 3; killed++)
+			{
+				EnemyBase member = EngineLoop.Live<EnemyBase>().First(b => b.transform.parent == wave.transform && !b.IsEnemyDead() && b.GetEnemyController() != null && !b.IsInnocent());
+				member.GetEnemyController().BodyWasHit(new DamageInfo(5));
+				Run.Input("wait 3");
+				Assert.Equal(killed < 1 ? 2 : 2 - killed, wave.GetActiveObjects());
+			}
+			Assert.NotNull(Commands.Find("WaveBase4"));
+			Assert.False(wave.AllEnemiesDead());
+			Assert.Equal(11.9f, GameObject.FindGameObjectWithTag("MainCamera").transform.position.z, 0);
+			Run.Input("wait 2");
+			Kill("WaveBase4");
+			Run.Input("wait 5");
+			Assert.True(GameObject.FindGameObjectWithTag("MainCamera").transform.position.z > 13);
+		}
+
+		[Fact]
+		public void TheCoffinShakesThenOpensOnItsSkeletonAndTheDecoyHintsAtSkeletons()
+		{
+			Story(3);
+			Run.Input("wait 2.6");
+			List<string> shown = Commands.Screen();
+			Assert.Contains("Coffin played CoffinShake", shown);
+			Assert.Null(Base("SkeletonBase").GetEnemyController());
+			Run.Input("wait 2");
+			Assert.Contains("Coffin played CoffinOpen", Commands.Screen());
+			Assert.NotNull(Base("SkeletonBase").GetEnemyController());
+			Assert.False(Base("SkeletonBase").IsInnocent());
+			Run.Input("wait 2", "orient 49.6 -0.1 0", "wait 1.5", "tap 640 360", "wait 0.1");
+			Assert.True(Shows("DialogText: Skeletons are already dead: save your bullets"));
+		}
 	}
 }
