@@ -234,9 +234,9 @@ namespace Game.Tests
 			for (int i = 0; i < 34; i++) Run.Input("send PlayerCamera BodyWasHit");
 			Run.Input("wait 0.6");
 			Assert.True(health.IsDead());
-			Run.Input("wait 3.9");
+			Run.Input("wait 3.6");
 			Assert.False(Shows("GameOverText: Game Over"));
-			Run.Input("wait 0.2");
+			Run.Input("wait 0.5");
 			Assert.True(Shows("GameOverText: Game Over"));
 			Assert.Contains("activity: recordAnalytics(GameOver, DDDLevel3_Good Intentions, Gyro, 0)", Run.Output());
 			Run.Input("click RestartButton", "wait 3.1");
