@@ -260,6 +260,7 @@ namespace Host
 			g.part2Position = new Vector3(100, 0, 0);
 			g.part3Position = new Vector3(200, 0, 0);
 			movement.movementTarget = rig.parts[0][0];
+			Inventory(rig);
 			return rig;
 		}
 

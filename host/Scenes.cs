@@ -11,7 +11,12 @@ namespace Host
 		public static void Register()
 		{
 			EngineLoop.RegisterScene("Menu", Menu);
-			EngineLoop.RegisterScene("DDDLevel3", () => StoryEnemies(Level()));
+			EngineLoop.RegisterScene("DDDLevel3", () =>
+			{
+				LevelRig rig = Level();
+				StoryEnemies(rig);
+				StoryTargets(rig);
+			});
 		}
 
 		public static GameObject Obj(string name, GameObject parent = null, string tag = null)

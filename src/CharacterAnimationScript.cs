@@ -824,7 +824,7 @@ public class CharacterAnimationScript : MonoBehaviour
 			card.Definition = cardDef;
 			card.TryBuild ();
 			go.transform.position = new Vector3 (cardThrowPoint.transform.position.x, cardThrowPoint.transform.position.y, cardThrowPoint.transform.position.z);
-			go.transform.rotation = new Quaternion (cardThrowPoint.transform.rotation.x, cardThrowPoint.transform.rotation.y, cardThrowPoint.transform.rotation.z, go.transform.rotation.w);
+			go.transform.rotation = new Quaternion (cardThrowPoint.transform.rotation.x, cardThrowPoint.transform.rotation.y, cardThrowPoint.transform.rotation.z, cardThrowPoint.transform.rotation.w);
 			go.transform.localScale = new Vector3 (0.05f, 0.05f, 0.05f);
 			go.transform.Rotate (new Vector3 (0, 180f, 0));
 			return card;
@@ -845,7 +845,7 @@ public class CharacterAnimationScript : MonoBehaviour
 			deadCard.cardTextPrefab = cardTextPrefab;
 			deadCard.TryBuild ();
 			go.transform.position = new Vector3 (cardThrowPoint.transform.position.x, cardThrowPoint.transform.position.y, cardThrowPoint.transform.position.z);
-			go.transform.rotation = new Quaternion (cardThrowPoint.transform.rotation.x, cardThrowPoint.transform.rotation.y, cardThrowPoint.transform.rotation.z, go.transform.rotation.w);
+			go.transform.rotation = new Quaternion (cardThrowPoint.transform.rotation.x, cardThrowPoint.transform.rotation.y, cardThrowPoint.transform.rotation.z, cardThrowPoint.transform.rotation.w);
 			go.transform.localScale = new Vector3 (0.05f, 0.05f, 0.05f);
 			go.transform.Rotate (new Vector3 (0, 180f, 0));
 			return deadCard;

@@ -26,6 +26,7 @@ public class RewardCardController : RewardController
 	// Use this for initialization
     public override void Init()
     {
+        base.Init();
         GameObject gui = GameObject.FindGameObjectWithTag("GUI");
         if (gui != null)
         {

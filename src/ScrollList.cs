@@ -34,9 +34,17 @@ public class ScrollList : MonoBehaviour
 			{
 				scrollListMask = scrollCamera.cullingMask;
 			}
+			else
+			{
+				scrollListMask = 1 << scrollListMask;
+			}
 			if (scrollItemMask == -1)
 			{
 				scrollItemMask = scrollCamera.cullingMask;
+			}
+			else
+			{
+				scrollItemMask = 1 << scrollItemMask;
 			}
 		}
 		else
@@ -119,7 +127,7 @@ public class ScrollList : MonoBehaviour
 			{
 				Ray touchRay = scrollCamera.ViewportPointToRay(viewportPos);
 				
-				int layerMask2 = 1 << layerMask.value;
+				int layerMask2 = layerMask.value;
 				float rayRange = scrollCamera.farClipPlane - scrollCamera.nearClipPlane;
 				RaycastHit hit;
 				bool didHit = Physics.Raycast(touchRay, out hit, rayRange, layerMask2);

@@ -1,6 +1,7 @@
 /*
  * A target the player can shoot. Hit scores it through the ScoreKeeper on the "ScoreText" object,
- * floats its points in the score's colour, and starts its reward. Targets of the same targetType
+ * floats its points in the score's colour, and starts its reward (a reward list takes its default
+ * item while the player holds a critical attack). Targets of the same targetType
  * share a hit count, so multiHitReward pays more for each further hit within the reset time.
  */
 using UnityEngine;
@@ -20,8 +21,13 @@ public class TargetObject : MonoBehaviour {
 	public RewardController rewardController;	// the reward the hit gives, if any.
 	
 	private ScoreKeeper scoreKeeper;
+	private GUIController guiController;
 	
 	void Start () {
+		GameObject gui = GameObject.FindGameObjectWithTag("GUI");
+		if (gui != null) {
+			guiController = gui.GetComponent<GUIController>();
+		}
 		GameObject scoreText = GameObject.FindGameObjectWithTag("ScoreText");
 		if (scoreText != null) {
 			scoreKeeper = scoreText.GetComponent<ScoreKeeper>();
@@ -60,6 +66,9 @@ public class TargetObject : MonoBehaviour {
 			}
 		}
 		if (rewardController != null) {
+			if (guiController != null) {
+				rewardController.SetCriticalItem(guiController.HasCriticalAttack());
+			}
 			rewardController.Init();
 			rewardController.AutoHit();
 			rewardController = null;
