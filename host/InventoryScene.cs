@@ -63,7 +63,9 @@ namespace Host
 			GameObject deck = Obj("Deck", rig.camera);
 			deck.transform.localPosition = new Vector3(-0.5f, -0.4f, 1);
 			deck.Add<AudioSource>();
-			CardDeck cardDeck = deck.Add<CardDeck>(d => { d.Atlas = deck.Add<CardAtlas>(); d.Stock = deck.Add<CardStock>(); d.throwCardSound = Clip("CardThrow"); d.thunderSound = Clip("Thunder"); });
+			CardAtlas atlas = deck.Add<CardAtlas>(a => a.Shapes = new[] { new CardShape { Id = "A" }, new CardShape { Id = "Spade" }, new CardShape { Id = "Diamond" } });
+			CardStock stock = deck.Add<CardStock>(k => k.DefaultMaterial = new Material(Shader.Find("Transparent/Diffuse")));
+			CardDeck cardDeck = deck.Add<CardDeck>(d => { d.Atlas = atlas; d.Stock = stock; d.throwCardSound = Clip("CardThrow"); d.thunderSound = Clip("Thunder"); });
 			CardController cardController = rig.gui.Add<CardController>(c =>
 			{
 				c.Deck = cardDeck;
