@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class RewardTests
+	{
+		// Waiting at part 1's start, facing the street where the reward targets stand.
+		private static GUIController Street()
+		{
+			Run.Scene("DDDLevel3", "ControlsButtonInfoShown\tint\t1", "RecenterHelpShown\tint\t1", "HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1");
+			Run.Input("wait 1");
+			return GameObject.FindGameObjectWithTag("GUI").GetComponent<GUIController>();
+		}
+
+		private static InventoryItem Item(GUIController gui, string id) { return gui.inventoryController.inventoryItems.First(i => i.itemId == id); }
+
+		private static bool Shows(string text) { return Commands.Screen().Contains(text); }
+
+		[Fact]
+		public void AShotTargetScoresAndItsRewardFliesIntoTheInventory()
+		{
+			GUIController gui = Street();
+			Run.Input("orient -12 -0.7 0", "wait 1.5", "tap 640 360", "wait 0.1");
+			Assert.True(Shows("TargetPointsText(Clone): $100"));
+			Transform model = Commands.Find("ExplosiveBulletsModel(Clone)").transform;
+			Vector3 flyTarget = Commands.Find("RewardFlyTarget").transform.position;
+			float start = Vector3.Distance(model.position, flyTarget);
+			Run.Input("wait 1.8");
+			Assert.True(Vector3.Distance(model.position, flyTarget) < start / 2);
+			Assert.Equal(1, Item(gui, "ExplosiveBullets").itemCount);
+			Assert.True(Shows("ItemCount: 1"));
+			Assert.True(Shows("ScoreText: $100"));
+		}
+
+		[Fact]
+		public void ACardRewardAddsADeadCardTurnsOnTheCardsButtonAndHintsOnce()
+		{
+			GUIController gui = Street();
+			Run.Input("orient -8.5 -0.52 0", "wait 1.5", "tap 640 360", "wait 2.2");
+			Assert.Equal(1, gui.GetCardController().CardCount());
+			Assert.Equal(1, Item(gui, "DeadCards").itemCount);
+			Assert.True(gui.IsCardsButtonEnabled());
+			Assert.True(Shows("DialogText: Dead cards call down lightning"));
+			Assert.Equal(1, PlayerPrefs.GetInt("HintShown-HINT_DEAD_CARDS", 0));
+		}
+
+		[Fact]
+		public void TheInventoryOpensSelectsAnItemAndTheItemButtonLoadsSpecialBulletsUntilTheyRunOut()
+		{
+			GUIController gui = Street();
+			Run.Input("orient -12 -0.7 0", "wait 1.5", "tap 640 360", "wait 2", "orient 0 0 0", "wait 1");
+			Struck thing = Scenes.Obj("Thing", null, "cowboyPart").Add<Struck>();
+			thing.gameObject.Add<BoxCollider>().size = new Vector3(4, 6, 1);
+			thing.transform.position = new Vector3(0, 0.8f, 9);
+			Run.Input("click InventoryButton", "wait 0.1");
+			Assert.True(gui.IsInventoryOpen());
+			Assert.True(Shows("ExplosiveBulletsCount: 1"));
+			Commands.Screen();
+			Run.Input("tap 1100 397", "wait 0.6");
+			Assert.Contains("GUI played Select", Commands.Screen());
+			Assert.False(gui.IsInventoryOpen());
+			Run.Input("tap 200 50", "wait 0.1");
+			Assert.True(Shows("ItemName: Explosive Bullets"));
+			Assert.True(Shows("BulletCount: 6"));
+			Assert.True(gui.bulletCounter.explosiveBulletModel.activeSelf);
+			for (int i = 0; i < 7; i++) Run.Input("tap 640 360", "wait 0.5");
+			Assert.Equal(new[] { "WasHit 3", "WasHit 3", "WasHit 3", "WasHit 3", "WasHit 3", "WasHit 3", "WasHit 1" }, thing.got);
+			Assert.False(gui.bulletCounter.gameObject.activeSelf);
+		}
+	}
+}
