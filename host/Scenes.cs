@@ -11,6 +11,8 @@ namespace Host
 		public static void Register()
 		{
 			EngineLoop.RegisterScene("Menu", Menu);
+			EngineLoop.RegisterScene("MultiplayerLevel2", MultiplayerLevel);
+			EngineLoop.RegisterScene("BossLevel2", () => BossLevel());
 			EngineLoop.RegisterScene("DDDLevel3", () =>
 			{
 				LevelRig rig = Level();

@@ -1109,6 +1109,11 @@ public class EnemyMultiplayerBase : EnemyBase {
 		EnemyDead();
 	}
 	
+	void onMultiplayerShowEnemyDeadReceived()
+	{
+		onMultiplayerReceiveEnemyDied();
+	}
+	
 	public void onMultiplayerReceiveAimAngle(Quaternion aimAngle)
 	{
 		if (targetRotationPoint != null)
