@@ -15,20 +15,7 @@ namespace Host
 			GameObject boss = EnemyPrefab("EnemyBoss", kit, rig);
 			boss.Add<EnemyController>(c => { c.health = 6; c.alwaysEnemy = true; });
 
-			// Fireballs (trigger colliders, pushed along their forward) explode on what they touch; their explosions hurt what they touch.
-			GameObject explosion = Prefab("Explosion");
-			explosion.tag = "explosion";
-			explosion.Add<BoxCollider>(c => { c.size = new Vector3(3, 3, 3); c.isTrigger = true; });
-			explosion.Add<ExplosionController>().explosionSound = Clip("Explosion");
-			GameObject fireball = Prefab("Fireball");
-			fireball.tag = "missile";
-			fireball.Add<Rigidbody>().useGravity = false;
-			fireball.Add<BoxCollider>(c => { c.size = new Vector3(0.5f, 0.5f, 0.5f); c.isTrigger = true; });
-			fireball.Add<RelativeForce>().relativeForce = new Vector3(0, 0, 6);
-			fireball.Add<Fireball>(f => { f.fireballSound = Clip("Fireball"); f.explosion = explosion; });
-			GameObject launcher = Obj("FireballLauncher");
-			launcher.transform.position = new Vector3(-8, 3, 8);
-			launcher.Add<ProjectileController>(p => { p.Projectile = fireball; p.Target = rig.camera; });
+			GameObject launcher = Launcher("FireballLauncher", null, new Vector3(-8, 3, 8), rig.camera);
 
 			// The player waits at the start of part 1 for the boss, who throws the fireballs as he comes, then on the yard for the old boss, then leaves by the gate.
 			PlayerMovementTarget start = rig.parts[0][0];
@@ -41,6 +28,25 @@ namespace Host
 			yard.enemiesToActivate = yard.enemiesToKill = new[] { bossBase.gameObject };
 			EnemyOldBossBase oldBase = BossBase<EnemyOldBossBase>("OldBossBase", new Vector3(0, 0, 30), 6, boss, rig);
 			gate.enemiesToActivate = gate.enemiesToKill = new[] { oldBase.gameObject };
+		}
+
+		// A fireball launcher. Fireballs (trigger colliders, pushed along their forward) explode on what they touch; their explosions hurt what they touch.
+		public static GameObject Launcher(string name, GameObject parent, Vector3 position, GameObject target)
+		{
+			GameObject explosion = Prefab("Explosion");
+			explosion.tag = "explosion";
+			explosion.Add<BoxCollider>(c => { c.size = new Vector3(3, 3, 3); c.isTrigger = true; });
+			explosion.Add<ExplosionController>().explosionSound = Clip("Explosion");
+			GameObject fireball = Prefab("Fireball");
+			fireball.tag = "missile";
+			fireball.Add<Rigidbody>().useGravity = false;
+			fireball.Add<BoxCollider>(c => { c.size = new Vector3(0.5f, 0.5f, 0.5f); c.isTrigger = true; });
+			fireball.Add<RelativeForce>().relativeForce = new Vector3(0, 0, 6);
+			fireball.Add<Fireball>(f => { f.fireballSound = Clip("Fireball"); f.explosion = explosion; });
+			GameObject launcher = Obj(name, parent);
+			launcher.transform.localPosition = position;
+			launcher.Add<ProjectileController>(p => { p.Projectile = fireball; p.Target = target; });
+			return launcher;
 		}
 
 		// A boss base facing down the rail, with the target he walks in to and his left and right targets in its own space.

@@ -83,6 +83,8 @@ namespace Host
 				c.numberOfOrbs = 2;
 				c.pointsTextPrefab = kit.pointsText.transform;
 				c.downArrowIndicator = kit.downArrow.transform;
+				c.cardObject = rig.gui.GetComponent<CardController>().cardObject;
+				c.cardTextPrefab = rig.gui.GetComponent<CardController>().cardTextPrefab;
 				c.deathEffect = Prefab("DeathEffect");
 				c.deathEffectDelay = 1;
 				c.gunshotSound = Clip("EnemyGunshot");
@@ -169,6 +171,11 @@ namespace Host
 			skeleton.instantiateEnemyDistance = 0.5f;
 			skeleton.activateTargetDistance = 20;
 			skeleton.drawGunOnActivate = true;
+			skeleton.hasCards = skeleton.throwCard = true;
+			skeleton.throwCardDelay = 1.5f;
+			skeleton.cardTarget = rig.camera.transform;
+			skeleton.projectileBase = Launcher("CoffinFireballs", null, new Vector3(203, 4, 14), rig.camera);
+			skeleton.projectileTarget = rig.camera;
 			ambush.activateWhenOpened = new[] { skeleton.gameObject };
 			GameObject wave = Obj("Wave");
 			Randomizer first = wave.Add<Randomizer>(r => { r.numberOfObjectsToEnable = 3; r.maxSimultaneousObjects = 2; });

@@ -81,6 +81,7 @@ namespace Host
 				c.cardTextPrefab = text.transform;
 			});
 			g.cardThrowPoint = rig.camera.transform.Find("CardThrowPoint");
+			cardController.PlayerProjectileBase = Launcher("PlayerFireballs", rig.camera, new Vector3(0, 3, 0), cardController.target);
 		}
 
 		private static T Item<T>(string name, string title, GameObject parent) where T : InventoryItem

@@ -71,5 +71,35 @@ namespace Game.Tests
 			Assert.Equal(new[] { "WasHit 3", "WasHit 3", "WasHit 3", "WasHit 3", "WasHit 3", "WasHit 3", "WasHit 1" }, thing.got);
 			Assert.False(gui.bulletCounter.gameObject.activeSelf);
 		}
+
+		[Fact]
+		public void ADeadCardThrownAtTheAimPointCallsLightningThenATrackingFireball()
+		{
+			GUIController gui = Street();
+			Run.Input("orient -8.5 -0.52 0", "wait 1.5", "tap 640 360", "wait 2.2", "click DialogOkButton", "orient 0 20 0", "wait 1");
+			Run.Input("click InventoryButton", "wait 0.1", "tap 1100 297", "wait 0.6");
+			Commands.Screen();
+			Run.Input("tap 200 50", "wait 0.1");
+			Assert.Contains("Deck played CardThrow", Commands.Screen());
+			Assert.Equal(1, PlayerPrefs.GetInt("DeadCardUsed", 0));
+			Run.Input("wait 0.45");
+			Assert.True(gui.GetCardController().Lightning.activeSelf);
+			Run.Input("wait 0.5");
+			Assert.Contains(Commands.Screen(), s => s == "Fireball(Clone) played Fireball");
+		}
+
+		[Fact]
+		public void AnEnemyWithCardsThrowsADeadCardThenAFireballBarrageHitsThePlayer()
+		{
+			Run.Scene("DDDLevel3", "ControlsButtonInfoShown\tint\t1", "RecenterHelpShown\tint\t1", "HintShown-HINT_FOLLOW_ARROW\tint\t1", "LevelPart\tint\t3");
+			PlayerHealth health = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<PlayerHealth>();
+			for (int i = 0; i < 80 && !Shows("CardText(Clone): A"); i++) Run.Input("wait 0.1");
+			Assert.True(Shows("CardText(Clone): A"));
+			Run.Input("wait 0.6");
+			Assert.Contains("Deck played Thunder", Commands.Screen());
+			Run.Input("wait 4");
+			Assert.Contains(Commands.Screen(), s => s == "Explosion(Clone) played Explosion");
+			Assert.True(health.GetHealthPercentage() < 1);
+		}
 	}
 }
