@@ -208,6 +208,8 @@ public class BotControlScript : MonoBehaviour
 		// The right-arm layer is read from index 1, but only when that layer exists.
 		if(anim.layerCount >= 2)
 			rightArmLayerState = anim.GetCurrentAnimatorStateInfo(1);
+		if(anim.layerCount >= 3)
+			layer2CurrentState = anim.GetCurrentAnimatorStateInfo(2);
 		
 		//on Fire2
 		if(Input.GetButtonDown("Fire2"))

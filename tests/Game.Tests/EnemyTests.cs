@@ -182,6 +182,9 @@ namespace Game.Tests
 			Assert.Contains("Coffin played CoffinOpen", Commands.Screen());
 			Assert.NotNull(Base("SkeletonBase").GetEnemyController());
 			Assert.False(Base("SkeletonBase").IsInnocent());
+			// The skeleton falls before its card, and the wave shoots wide, so no blast or hit jolts the aim.
+			Kill("SkeletonBase");
+			foreach (EnemyController enemy in EngineLoop.Live<EnemyController>()) enemy.aimError = 50;
 			Run.Input("wait 2", "orient 49.6 -0.1 0", "wait 1.5", "tap 640 360", "wait 0.1");
 			Assert.True(Shows("DialogText: Skeletons are already dead: save your bullets"));
 		}

@@ -213,7 +213,9 @@ namespace UnityEngine
 			{
 				if (c.destroyed || (c is Behaviour && !((Behaviour)c).enabled) || !Has(c, name)) continue;
 				received = true;
-				Call(c, name, value, hasValue);
+				// a message method that is a coroutine runs as one
+				IEnumerator routine = Call(c, name, value, hasValue) as IEnumerator;
+				if (routine != null && c is MonoBehaviour) Start((MonoBehaviour)c, routine);
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
