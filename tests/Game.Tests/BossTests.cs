@@ -70,14 +70,7 @@ namespace Game.Tests
 			Assert.InRange(model.localEulerAngles.y, 88f, 92f);
 		}
 
-		// A box of a tag that notes what it is told.
-		private static Struck Thing(string tag, Vector3 position)
-		{
-			GameObject thing = Scenes.Obj(tag, null, tag);
-			thing.Add<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
-			thing.transform.position = position;
-			return thing.Add<Struck>();
-		}
+		private static Struck Thing(string tag, Vector3 position) { return Run.Thing(tag, position, new Vector3(0.5f, 0.5f, 0.5f)); }
 
 		[Fact]
 		public void AShotFireballExplodesAndTheBlastHitsWhatItTouchesButMissilesForHalfASecond()

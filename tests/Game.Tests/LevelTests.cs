@@ -107,13 +107,7 @@ namespace Game.Tests
 			return rig;
 		}
 
-		private static Struck Thing(string tag, Vector3 position)
-		{
-			GameObject thing = Scenes.Obj(tag, null, tag);
-			thing.Add<BoxCollider>().size = new Vector3(2, 6, 1);
-			thing.transform.position = position;
-			return thing.Add<Struck>();
-		}
+		private static Struck Thing(string tag, Vector3 position) { return Run.Thing(tag, position, new Vector3(2, 6, 1)); }
 
 		[Fact]
 		public void TiltingAndDraggingAimTheCamera()

@@ -53,9 +53,7 @@ namespace Game.Tests
 		{
 			GUIController gui = Street();
 			Run.Input("orient -12 -0.7 0", "wait 1.5", "tap 640 360", "wait 2", "orient 0 0 0", "wait 1");
-			Struck thing = Scenes.Obj("Thing", null, "cowboyPart").Add<Struck>();
-			thing.gameObject.Add<BoxCollider>().size = new Vector3(4, 6, 1);
-			thing.transform.position = new Vector3(0, 0.8f, 9);
+			Struck thing = Run.Thing("cowboyPart", new Vector3(0, 0.8f, 9), new Vector3(4, 6, 1));
 			Run.Input("click InventoryButton", "wait 0.1");
 			Assert.True(gui.IsInventoryOpen());
 			Assert.True(Shows("ExplosiveBulletsCount: 1"));

@@ -43,6 +43,15 @@ namespace Game.Tests
 			return text;
 		}
 
+		// A box of a tag, of that size, that notes what it is told.
+		public static Struck Thing(string tag, Vector3 position, Vector3 size)
+		{
+			GameObject thing = Scenes.Obj(tag, null, tag);
+			thing.Add<BoxCollider>().size = size;
+			thing.transform.position = position;
+			return thing.Add<Struck>();
+		}
+
 		public static T Find<T>(string name) where T : Component
 		{
 			return Commands.Find(name).GetComponent<T>();

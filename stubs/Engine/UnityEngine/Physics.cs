@@ -15,14 +15,20 @@ namespace UnityEngine
 		internal virtual Vector3 LocalCenter { get { return new Vector3(); } }
 		internal virtual Vector3 LocalSize { get { return new Vector3(1, 1, 1); } }
 
+		// The ray in the collider's own space, from its centre.
+		internal void ToLocal(Vector3 origin, Vector3 direction, out Vector3 o, out Vector3 d)
+		{
+			Quaternion inv = Quaternion.Inverse(transform.rotation);
+			o = Vector3.Divide(Quaternion.Rotate(inv, origin - transform.position), transform.lossyScale) - LocalCenter;
+			d = Vector3.Divide(Quaternion.Rotate(inv, direction), transform.lossyScale);
+		}
+
 		// Distance along the ray to this collider, or -1; a ray that starts inside does not hit.
 		internal virtual float Intersect(Vector3 origin, Vector3 direction, out Vector3 normal)
 		{
 			Transform t = transform;
-			Quaternion inv = Quaternion.Inverse(t.rotation);
-			Vector3 scale = t.lossyScale;
-			Vector3 o = Vector3.Divide(Quaternion.Rotate(inv, origin - t.position), scale) - LocalCenter;
-			Vector3 d = Vector3.Divide(Quaternion.Rotate(inv, direction), scale);
+			Vector3 o, d;
+			ToLocal(origin, direction, out o, out d);
 			Vector3 half = LocalSize * 0.5f;
 			float[] oo = { o.x, o.y, o.z }, dd = { d.x, d.y, d.z }, hh = { half.x, half.y, half.z };
 			float near = float.NegativeInfinity, far = float.PositiveInfinity;
@@ -83,10 +89,8 @@ namespace UnityEngine
 		internal override float Intersect(Vector3 origin, Vector3 direction, out Vector3 normal)
 		{
 			Transform t = transform;
-			Quaternion inv = Quaternion.Inverse(t.rotation);
-			Vector3 scale = t.lossyScale;
-			Vector3 o = Vector3.Divide(Quaternion.Rotate(inv, origin - t.position), scale) - center;
-			Vector3 d = Vector3.Divide(Quaternion.Rotate(inv, direction), scale);
+			Vector3 o, d;
+			ToLocal(origin, direction, out o, out d);
 			float half = Math.Max(0, height * 0.5f - radius);
 			normal = new Vector3();
 			if (Inside(o, half)) return -1;
