@@ -261,6 +261,7 @@ namespace Host
 			g.part3Position = new Vector3(200, 0, 0);
 			movement.movementTarget = rig.parts[0][0];
 			Inventory(rig);
+			RewardScreen(rig);
 			return rig;
 		}
 

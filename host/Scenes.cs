@@ -13,6 +13,7 @@ namespace Host
 			EngineLoop.RegisterScene("Menu", Menu);
 			EngineLoop.RegisterScene("MultiplayerLevel2", MultiplayerLevel);
 			EngineLoop.RegisterScene("BossLevel2", () => BossLevel());
+			EngineLoop.RegisterScene("TargetPractice", () => TargetPractice());
 			EngineLoop.RegisterScene("DDDLevel3", () =>
 			{
 				LevelRig rig = Level();

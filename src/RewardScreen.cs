@@ -268,9 +268,9 @@ public class RewardScreen : MonoBehaviour
 			numStars = 1;
 		}
 		
-		bool isHighScore = reward > currentHighScore;
 			
 		ActivateRewardScreen(true);
+		bool isHighScore = reward > currentHighScore;
 		
 		if (saveData != null && levelId != null && levelId.Length > 0){
 			saveData.SaveLevelScore(levelId, guiController.GetCurrentLevelPart(), reward, numStars);

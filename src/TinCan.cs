@@ -140,7 +140,7 @@ public class TinCan : MonoBehaviour
 	/*
 	 * The tin can was hit by flying through the air like a weapon.
 	 */
-	void WasHit(float damage, DamageInfo damageInfo)
+	void WasHit(DamageInfo damageInfo)
 	{
 		OnCanHit();
 	}
