@@ -124,6 +124,12 @@ namespace Host
 			yard.nextTarget = part2[2];
 			part2[2].nextTarget = lot;
 			part2[0].startDelay = 3;
+			// Each part's last leg leads on to the next part's start, which ends the part: Continue walks there.
+			rig.parts[0][2].nextTarget = part2[0];
+			lot.nextTarget = rig.parts[2][0];
+			part2[0].showLevelEnd = rig.parts[2][0].showLevelEnd = true;
+			part2[0].movementSpeed = rig.parts[2][0].movementSpeed = 12;
+			part2[0].startMusic = rig.parts[2][0].startMusic = true;
 			EnemyBase gunman = Base<EnemyBase>("GunmanBase", new Vector3(100, 0, 13), 180, kit.thug, rig);
 			gunman.instantiateEnemyDistance = 20;
 			gunman.activateTargetDistance = 12;
