@@ -46,6 +46,9 @@ namespace Game.Tests
 			Assert.True(gui.IsCardsButtonEnabled());
 			Assert.True(Shows("DialogText: Dead cards call down lightning"));
 			Assert.Equal(1, PlayerPrefs.GetInt("HintShown-HINT_DEAD_CARDS", 0));
+			gui.GetCardController().AddCard("A", "Club");
+			Assert.Contains("ERROR: Symbol shape 'Club' is not defined in atlas.", Run.Output());
+			Assert.Equal(2, gui.GetCardController().CardCount());
 		}
 
 		[Fact]
