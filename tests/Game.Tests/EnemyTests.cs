@@ -17,7 +17,7 @@ namespace Game.Tests
 	{
 		private static PlayerHealth Story(int part)
 		{
-			Run.Scene("DDDLevel3", "ControlsButtonInfoShown\tint\t1", "RecenterHelpShown\tint\t1", "HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1", "LevelPart\tint\t" + part);
+			Run.Quiet("DDDLevel3", "LevelPart\tint\t" + part);
 			return GameObject.FindGameObjectWithTag("MainCamera").GetComponent<PlayerHealth>();
 		}
 

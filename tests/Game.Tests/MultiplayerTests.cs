@@ -9,7 +9,7 @@ namespace Game.Tests
 	{
 		private static GUIController Match(string role, bool loop = false)
 		{
-			Run.Scene("MultiplayerLevel2", "ControlsButtonInfoShown\tint\t1", "RecenterHelpShown\tint\t1", "HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1");
+			Run.Quiet("MultiplayerLevel2");
 			GUIController gui = GameObject.FindGameObjectWithTag("GUI").GetComponent<GUIController>();
 			gui.loopMultiplayerMessages = loop;
 			Run.Input("wait 1", "send GUI MultiplayerStartGame " + role, "wait 2");

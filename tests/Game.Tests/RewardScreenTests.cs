@@ -11,7 +11,7 @@ namespace Game.Tests
 		// The story level past its once-per-save screens and first hints, at a saved part, with more prefs.
 		private static PlayerHealth Story(params string[] prefs)
 		{
-			Run.Scene("DDDLevel3", new[] { "ControlsButtonInfoShown\tint\t1", "RecenterHelpShown\tint\t1", "HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1" }.Concat(prefs).ToArray());
+			Run.Quiet("DDDLevel3", prefs);
 			Run.Input("wait 2.5");
 			return GameObject.FindGameObjectWithTag("MainCamera").GetComponent<PlayerHealth>();
 		}

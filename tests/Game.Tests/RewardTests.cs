@@ -11,7 +11,7 @@ namespace Game.Tests
 		// Waiting at part 1's start, facing the street where the reward targets stand.
 		private static GUIController Street()
 		{
-			Run.Scene("DDDLevel3", "ControlsButtonInfoShown\tint\t1", "RecenterHelpShown\tint\t1", "HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1");
+			Run.Quiet("DDDLevel3");
 			Run.Input("wait 1");
 			return GameObject.FindGameObjectWithTag("GUI").GetComponent<GUIController>();
 		}

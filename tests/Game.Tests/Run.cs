@@ -1,6 +1,7 @@
 // Test helper: a fresh prefs file, the host's scenes, console output captured, and the host's input commands.
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -12,6 +13,12 @@ namespace Game.Tests
 	public static class Run
 	{
 		private static StringWriter output;
+
+		// A level past its once-per-save screens and first hints.
+		public static void Quiet(string name, params string[] prefs)
+		{
+			Scene(name, new[] { "ControlsButtonInfoShown\tint\t1", "RecenterHelpShown\tint\t1", "HintShown-HINT_FOLLOW_ARROW\tint\t1", "HintShown-HINT_TARGET_OBJECTS\tint\t1" }.Concat(prefs).ToArray());
+		}
 
 		// Loads a scene with the given prefs lines (key<TAB>int|float|string<TAB>value) and captures what it prints.
 		public static void Scene(string name, params string[] prefs)
