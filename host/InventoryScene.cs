@@ -115,6 +115,8 @@ namespace Host
 			barrel.rewardController = barrel.gameObject.AddComponent<RewardController>();
 			barrel.rewardController.inventoryItem = items[1];
 			barrel.rewardController.rewardModelPrefab = Prefab("ExplosiveBulletsModel");
+			barrel.rewardController.rewardFlySound = Clip("RewardFly");
+			barrel.rewardController.rewardHitSound = Clip("RewardHit");
 			TargetObject bottle = Target(rig, "Bottle", new Vector3(-3, 1, 22), points);
 			bottle.rewardController = CardReward(rig, bottle.gameObject, items[2]);
 		}
@@ -145,7 +147,8 @@ namespace Host
 				r.cardTextPrefab = cards.cardTextPrefab;
 				r.faceValue = "A";
 				r.suit = "Spade";
-				r.rewardFlySound = Clip("CardFly");
+				r.rewardFlySound = Clip("RewardFly");
+				r.rewardHitSound = Clip("RewardHit");
 			});
 		}
 	}

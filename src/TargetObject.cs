@@ -70,7 +70,7 @@ public class TargetObject : MonoBehaviour {
 				rewardController.SetCriticalItem(guiController.HasCriticalAttack());
 			}
 			rewardController.Init();
-			rewardController.AutoHit();
+			rewardController.Hit();
 			rewardController = null;
 		}
 	}

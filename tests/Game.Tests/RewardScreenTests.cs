@@ -101,7 +101,13 @@ namespace Game.Tests
 			string output = Run.Output();
 			Assert.Contains("activity: onUpdateHighScore()", output);
 			Assert.Contains("activity: PostToLeaderboard(LEADERBOARD_2, 800)", output);
-			Run.Input("wait 6");
+			List<string> seen = new List<string>();
+			for (int i = 0; i < 60; i++)
+			{
+				Run.Input("wait 0.1");
+				seen.AddRange(Commands.Screen());
+			}
+			Assert.Equal(new[] { "Star1 plays StarFlyInFromRight" }, seen.Where(s => s.Contains(" plays StarFly")).Distinct());
 			Assert.True(Shows("HighScoreText: New High Score !"));
 			Assert.Empty(new[] { "HighScore-DDDLevel32 = 800", "NumStars-DDDLevel32 = 1" }.Except(PlayerPrefs.Lines()));
 		}

@@ -29,7 +29,9 @@ namespace Game.Tests
 			Transform model = Commands.Find("ExplosiveBulletsModel(Clone)").transform;
 			Vector3 flyTarget = Commands.Find("RewardFlyTarget").transform.position;
 			float start = Vector3.Distance(model.position, flyTarget);
-			Run.Input("wait 1.8");
+			Run.Input("wait 0.5");
+			Assert.Contains("GUI played RewardHit", Commands.Screen());
+			Run.Input("wait 1.6");
 			Assert.True(Vector3.Distance(model.position, flyTarget) < start / 2);
 			Assert.Equal(1, Item(gui, "ExplosiveBullets").itemCount);
 			Assert.True(Shows("ItemCount: 1"));

@@ -46,7 +46,8 @@ namespace UnityEngine
 		public bool Play(string name)
 		{
 			AnimationState s = this[name];
-			if (s == null) return false;
+			// An inactive object plays nothing.
+			if (s == null || !owner.activeInHierarchy) return false;
 			foreach (AnimationState other in states) other.playing = false;
 			s.playing = true;
 			return true;

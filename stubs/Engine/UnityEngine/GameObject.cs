@@ -37,7 +37,18 @@ namespace UnityEngine
 			active = value;
 			bool after = activeInHierarchy;
 			if (!before && after && InScene && !EngineLoop.loading) EngineLoop.Awaken(this);
-			if (before && !after) EngineLoop.StopCoroutines(this);
+			if (before && !after)
+			{
+				EngineLoop.StopCoroutines(this);
+				StopAnimations(this);
+			}
+		}
+
+		// A legacy Animation stops its clips when its object goes inactive.
+		private static void StopAnimations(GameObject go)
+		{
+			foreach (Animation a in go.components.OfType<Animation>()) a.Stop();
+			foreach (Transform child in go.transform.children) StopAnimations(child.gameObject);
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
