@@ -21,16 +21,25 @@ namespace Host
 				h.screenFader = Prefab("ScreenFader").Add<GUITexture>();
 			});
 			g.multiplayerPlayer = rig.camera;
-			rig.parts[0][0].isStrafeEnabled = true;
-			rig.parts[0][0].maxStrafeLeft = rig.parts[0][0].maxStrafeRight = 2;
+			g.loopMultiplayerMessages = System.Environment.GetEnvironmentVariable("GAME_LOOP_MULTIPLAYER") == "1";
+			// The duel's rail: one leg from the initiator's start to the receiver's; neither role walks it, each dodges across it where it stands.
+			rig.body.GetComponent<PlayerMovement>().disableAutoMovement = true;
+			g.showFollowArrowHintTime = g.showTargetObjectHintTime = -1;
+			PlayerMovementTarget duel = rig.parts[0][0];
+			duel.nextTarget = null;
+			duel.isStrafeEnabled = true;
+			duel.maxStrafeLeft = duel.maxStrafeRight = 2;
 			g.receiverFPSStartPos = Obj("ReceiverStart").transform;
-			g.receiverFPSStartPos.position = new Vector3(0, 0, 24);
+			g.receiverFPSStartPos.position = duel.transform.position = new Vector3(0, 0, 24);
+			// The duel's inventory holds dead cards to throw.
+			g.inventoryController.inventoryItems[2].itemCount = 3;
 			GameObject opponent = EnemyPrefab("EnemyOpponent", kit, rig);
 			opponent.Add<EnemyController>(c => { c.alwaysEnemy = true; c.cardObject = rig.gui.GetComponent<CardController>().cardObject; c.cardTextPrefab = rig.gui.GetComponent<CardController>().cardTextPrefab; });
 			GameObject rotationPoint = Prefab("TargetRotationPoint");
 			Obj("MultiplayerTarget", rotationPoint).transform.localPosition = new Vector3(0, 1, 12);
-			g.initiatorEnemy = Opponent("InitiatorBase", new Vector3(0, 0, 12), 180, opponent, rotationPoint, rig);
-			g.receiverEnemy = Opponent("ReceiverBase", new Vector3(0, 0, 12), 0, opponent, rotationPoint, rig);
+			// Each role sees its opponent where the other role starts.
+			g.initiatorEnemy = Opponent("InitiatorBase", g.receiverFPSStartPos.position, 180, opponent, rotationPoint, rig);
+			g.receiverEnemy = Opponent("ReceiverBase", rig.body.transform.position, 0, opponent, rotationPoint, rig);
 		}
 
 		// One role's opponent: a multiplayer base whose move target follows the other player's position.
@@ -42,6 +51,7 @@ namespace Host
 			at.drawGunOnActivate = true;
 			at.cardTarget = rig.camera.transform;
 			at.activateTargetDistance = 30;
+			at.deactivateTargetDistance = 40;
 			string[] fields = { "leftTarget", "moveTarget", "rightTarget", "aimTarget" };
 			for (int i = 0; i < 4; i++)
 			{

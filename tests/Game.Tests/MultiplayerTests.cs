@@ -1,4 +1,3 @@
-using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -9,9 +8,9 @@ namespace Game.Tests
 	{
 		private static GUIController Match(string role, bool loop = false)
 		{
+			System.Environment.SetEnvironmentVariable("GAME_LOOP_MULTIPLAYER", loop ? "1" : null);
 			Run.Quiet("MultiplayerLevel2");
 			GUIController gui = GameObject.FindGameObjectWithTag("GUI").GetComponent<GUIController>();
-			gui.loopMultiplayerMessages = loop;
 			Run.Input("wait 1", "send GUI MultiplayerStartGame " + role, "wait 2");
 			return gui;
 		}
@@ -34,22 +33,23 @@ namespace Game.Tests
 		[Fact]
 		public void AimMovesShotsCardsAndDeathAreSentToTheActivity()
 		{
-			GUIController gui = Match("SessionInitiator");
+			GUIController gui = Match("SessionReceiver");
 			Run.Output();
 			Run.Input("orient 1 0 0", "wait 0.5");
 			Assert.DoesNotContain("sendUpdateAimMessage", Run.Output());
 			Run.Input("orient 15 0 0", "wait 1");
-			Assert.Contains("activity: sendUpdateAimMessage(0,0.05", Run.Output());
-			Run.Input("orient 0 -1 0", "wait 1.5", "tap 640 360", "wait 0.5");
+			Assert.Contains("activity: sendUpdateAimMessage(0,0.998", Run.Output());
+			Run.Input("wait 12", "orient 0 -1 0", "wait 1.5", "tap 640 360", "wait 0.5");
 			Assert.Contains("activity: sendShotHitMessage(1)", Run.Output());
 			Run.Input("orient 60 0 0", "wait 1.5", "tap 640 360", "wait 0.5");
 			Assert.Contains("activity: sendShotMissedMessage()", Run.Output());
+			Transform body = gui.firstPersonController.transform;
 			Run.Input("touch 0 began 512 30", "wait 1", "touch 0 ended 512 30");
+			Assert.InRange(body.position.x, 1.5f, 2.5f);
+			Run.Input("touch 0 began 768 30", "wait 1.5", "touch 0 ended 768 30");
+			Assert.InRange(body.position.x, -2.5f, -1.5f);
 			Assert.Contains("activity: sendUpdatePositionMessage(-", Run.Output());
-			InventoryItem card = gui.inventoryController.inventoryItems.First(i => i.itemId == "DeadCards");
-			card.itemCount = 1;
-			gui.inventoryController.SelectItem(card);
-			Run.Input("orient 0 40 0", "wait 1", "tap 200 50", "wait 1");
+			Run.Input("orient 0 40 0", "wait 1", "click InventoryButton", "wait 0.1", "tap 1100 297", "wait 0.6", "tap 200 50", "wait 1");
 			Assert.Contains("activity: sendThrowCardMessage(fire)", Run.Output());
 			for (int i = 0; i < 40; i++) Run.Input("send PlayerCamera BodyWasHit");
 			Run.Input("wait 0.6");
