@@ -19,8 +19,8 @@ namespace Host
 
 			// The player waits at the start of part 1 for the boss, who throws the fireballs as he comes, then on the yard for the old boss, then leaves by the gate.
 			PlayerMovementTarget start = rig.parts[0][0];
-			PlayerMovementTarget yard = Target("BossYard", new Vector3(0, 0, 14));
-			PlayerMovementTarget gate = Target("BossGate", new Vector3(0, 0, 20));
+			PlayerMovementTarget yard = Target("BossYard", new Vector3(0, -1, 14));
+			PlayerMovementTarget gate = Target("BossGate", new Vector3(0, -1, 20));
 			start.nextTarget = yard;
 			yard.nextTarget = gate;
 			EnemyBossBase bossBase = BossBase<EnemyBossBase>("BossBase", new Vector3(0, 0, 16), 8, boss, rig);

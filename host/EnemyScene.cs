@@ -116,9 +116,9 @@ namespace Host
 			// Part 2: a gunman and a bystander down the alley, a walker and a strafer in the yard, a charger at the corner.
 			// Each leg's enemies are killed on the target after the one the player waits at.
 			PlayerMovementTarget[] part2 = rig.parts[1];
-			PlayerMovementTarget alley = Target("Part2Alley", new Vector3(100, 0, 5));
-			PlayerMovementTarget yard = Target("Part2Yard", new Vector3(100, 0, 14));
-			PlayerMovementTarget lot = Target("Part2Lot", new Vector3(118, 0, 30));
+			PlayerMovementTarget alley = Target("Part2Alley", new Vector3(100, -1, 5));
+			PlayerMovementTarget yard = Target("Part2Yard", new Vector3(100, -1, 14));
+			PlayerMovementTarget lot = Target("Part2Lot", new Vector3(118, -1, 30));
 			part2[0].nextTarget = alley;
 			alley.nextTarget = yard;
 			yard.nextTarget = part2[2];
@@ -134,7 +134,7 @@ namespace Host
 			gunman.instantiateEnemyDistance = 20;
 			gunman.activateTargetDistance = 12;
 			gunman.drawGunDistance = 12;
-			alley.enemiesToKill = new[] { gunman.gameObject };
+			yard.enemiesToKill = new[] { gunman.gameObject };
 			EnemyBase bystander = Base<EnemyBase>("BystanderBase", new Vector3(97, 0, 9), 135, kit.thug, rig);
 			bystander.enemyType = EnemyController.EnemyType.bystander;
 			bystander.destroyOnDeactivate = true;
@@ -180,7 +180,8 @@ namespace Host
 			skeleton.hasCards = skeleton.throwCard = true;
 			skeleton.throwCardDelay = 1.5f;
 			skeleton.cardTarget = rig.camera.transform;
-			skeleton.projectileBase = Launcher("CoffinFireballs", null, new Vector3(203, 4, 14), rig.camera);
+			// Its fireballs rise in front of it, beyond the player on the street, so they burst on the player and never on the skeleton.
+			skeleton.projectileBase = Launcher("CoffinFireballs", null, new Vector3(197, 3, 8), rig.camera);
 			skeleton.projectileTarget = rig.camera;
 			ambush.activateWhenOpened = new[] { skeleton.gameObject };
 			GameObject wave = Obj("Wave");

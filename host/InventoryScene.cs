@@ -80,7 +80,6 @@ namespace Host
 				text.Add<TextMesh>();
 				c.cardTextPrefab = text.transform;
 			});
-			g.cardThrowPoint = rig.camera.transform.Find("CardThrowPoint");
 			cardController.PlayerProjectileBase = Launcher("PlayerFireballs", rig.camera, new Vector3(0, 3, 0), cardController.target);
 		}
 

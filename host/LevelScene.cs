@@ -230,6 +230,7 @@ namespace Host
 			Obj("Background").Add<Background>().playerPosition = body.transform;
 
 			// The ground the shots land on, and the rail: each part's targets lead to the next; the last ends the part.
+			// Targets stand where the player's foot meets them, 1 m below the body.
 			GameObject ground = Obj("Ground", null, "Terrain");
 			ground.Add<BoxCollider>().size = new Vector3(400, 1, 400);
 			ground.transform.position = new Vector3(0, -2, 0);
@@ -238,9 +239,9 @@ namespace Host
 				float x = part * 100;
 				rig.parts[part] = new[]
 				{
-					Target("Part" + (part + 1) + "Start", new Vector3(x, 0, 1)),
-					Target("Part" + (part + 1) + "Street", new Vector3(x, 0, 11)),
-					Target("Part" + (part + 1) + "Corner", new Vector3(x + 10, 0, 21)),
+					Target("Part" + (part + 1) + "Start", new Vector3(x, -1, 1)),
+					Target("Part" + (part + 1) + "Street", new Vector3(x, -1, 11)),
+					Target("Part" + (part + 1) + "Corner", new Vector3(x + 10, -1, 21)),
 				};
 				for (int i = 0; i < 2; i++) rig.parts[part][i].nextTarget = rig.parts[part][i + 1];
 			}

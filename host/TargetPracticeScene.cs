@@ -35,7 +35,7 @@ namespace Host
 				PlayerMovementTarget[] posts = rig.parts[part];
 				for (int i = 0; i < 3; i++)
 				{
-					posts[i].transform.position = new Vector3(0, 0, 1 + 4 * part + 2 * i);
+					posts[i].transform.position = new Vector3(0, -1, 1 + 4 * part + 2 * i);
 					posts[i].startDelay = i == 0 ? 0 : 12;
 					posts[i].hintDialogToShow = "";
 				}

@@ -1,7 +1,6 @@
 /*
  * Deals card definitions built on its atlas and card stock, keeping one per face value and suit
- * until Reset. Initialize takes the atlas and stock from this object when none are set. Plays the
- * card throw and thunder sounds sent to it as messages.
+ * until Reset. Plays the card throw and thunder sounds sent to it as messages.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -16,13 +15,6 @@ public class CardDeck : MonoBehaviour {
 	private List<CardDef> cards = new List<CardDef>();
 	
 	public void Initialize() {
-		if (Atlas == null) {
-			Atlas = GetComponent<CardAtlas>();
-		}
-		if (Stock == null) {
-			Stock = GetComponent<CardStock>();
-		}
-		
 		if (Atlas == null || Stock == null) {
 			Debug.Log("Card Deck: atlas or stock missing");
 		} else {

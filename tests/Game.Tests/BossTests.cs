@@ -40,7 +40,7 @@ namespace Game.Tests
 			// Six hits kill the boss; the player walks on to the yard, where the old boss walks in and draws.
 			boss.EnemyHit(6);
 			Run.Input("wait 10");
-			Assert.InRange(health.transform.position.z, 14f, 15f);
+			Assert.Equal(14f, health.transform.position.z, 0);
 			Transform old = Run.Find<EnemyOldBossBase>("OldBossBase").GetEnemyModel().transform;
 			Assert.Equal(22f, old.position.z, 0);
 			Assert.True(Drawn(old));
@@ -61,8 +61,9 @@ namespace Game.Tests
 			Assert.True(animator.GetFloat("StrafeSpeed") < 0);
 			Assert.Equal(0f, animator.GetFloat("Speed"));
 			Assert.InRange(Mathf.DeltaAngle(0, model.localEulerAngles.y), -2f, 2f);
-			// Past 45 degrees off his front the player is at his right side.
+			// Past 45 degrees off his front the player is at his right side: the player stands 2 m aside.
 			Run.Input("wait 8");
+			GameObject.FindGameObjectWithTag("player").transform.position += new Vector3(-2, 0, 0);
 			boss.moveTarget.position = boss.rightTarget.position;
 			Run.Input("wait 1.5");
 			Assert.True(animator.GetFloat("Speed") > 0);

@@ -62,7 +62,7 @@ namespace Game.Tests
 			Listener listener = new Listener();
 			Run.Input("wait 0.1");
 			ObjectMessenger.GetObjectMessenger().RegisterReceiver(listener, Commands.Find("GunmanBase"));
-			Run.Input("wait 0.1", "orient 0 -4.68 0", "wait 3.9", "tap 640 360", "send PlayerCamera BodyWasHit", "send PlayerCamera BodyWasHit", "wait 0.6");
+			Run.Input("wait 0.1", "orient 0 -6.32 0", "wait 4.3", "tap 640 360", "send PlayerCamera BodyWasHit", "send PlayerCamera BodyWasHit", "wait 0.6");
 			Assert.True(Shows("PointsText(Clone): Head Shot!\n$250"));
 			Assert.True(Shows("ScoreText: $250"));
 			Assert.Contains("activity: UnlockAchievement(ACHIEVEMENT_2)", Run.Output());
@@ -78,7 +78,7 @@ namespace Game.Tests
 		public void ShootingABystanderWhoNeverDrawsCostsAndHints()
 		{
 			Story(2);
-			Run.Input("wait 0.1", "orient -22.9 -1.35 0", "wait 4.1", "tap 640 360", "wait 0.1");
+			Run.Input("wait 0.1", "orient -35.5 -2.02 0", "wait 4.4", "tap 640 360", "wait 0.1");
 			Assert.True(Shows("PointsText(Clone): Innocent!\n-$100"));
 			Assert.True(Shows("DialogText: Don't shoot a cowboy who hasn't drawn"));
 			Assert.False(Base("BystanderBase").GetEnemyController().IsDead());
@@ -92,11 +92,13 @@ namespace Game.Tests
 			Kill("GunmanBase");
 			EnemyController walker = Base("WalkerBase").GetEnemyController();
 			EnemyController strafer = Base("StraferBase").GetEnemyController();
-			while (ArmState(walker) != "Aim") Run.Input("wait 0.1");
+			for (int i = 0; i < 100 && ArmState(walker) != "Aim"; i++) Run.Input("wait 0.1");
+			Assert.Equal("Aim", ArmState(walker));
 			Run.Input("wait 3");
 			walker.BodyWasHit(new DamageInfo(5));
 			Assert.True(Shows("PointsText(Clone): Reward\n$100"));
-			while (ArmState(strafer) != "Aim") Run.Input("wait 0.1");
+			for (int i = 0; i < 100 && ArmState(strafer) != "Aim"; i++) Run.Input("wait 0.1");
+			Assert.Equal("Aim", ArmState(strafer));
 			Run.Input("wait 5.1");
 			strafer.BodyWasHit(new DamageInfo(5));
 			Assert.True(Shows("PointsText(Clone): Reward\n$50"));
@@ -106,7 +108,7 @@ namespace Game.Tests
 		public void TheDownArrowMarksTheNextEnemyWhileThePlayerWaits()
 		{
 			Story(2);
-			Run.Input("wait 4");
+			Run.Input("wait 4.5");
 			Transform gunmanText = Base("GunmanBase").GetEnemyController().enemyModel.transform.Find("PointsTextPos");
 			Assert.Equal("DownArrow(Clone)", gunmanText.GetChild(0).name);
 			Kill("GunmanBase");
@@ -163,7 +165,7 @@ namespace Game.Tests
 			}
 			Assert.NotNull(Commands.Find("WaveBase4"));
 			Assert.False(wave.AllEnemiesDead());
-			Assert.Equal(11.9f, GameObject.FindGameObjectWithTag("MainCamera").transform.position.z, 0);
+			Assert.Equal(11f, GameObject.FindGameObjectWithTag("MainCamera").transform.position.z, 0);
 			Run.Input("wait 2");
 			Kill("WaveBase4");
 			Run.Input("wait 5");
@@ -185,7 +187,7 @@ namespace Game.Tests
 			// The skeleton falls before its card, and the wave shoots wide, so no blast or hit jolts the aim.
 			Kill("SkeletonBase");
 			foreach (EnemyController enemy in EngineLoop.Live<EnemyController>()) enemy.aimError = 50;
-			Run.Input("wait 2", "orient 49.6 -0.1 0", "wait 1.5", "tap 640 360", "wait 0.1");
+			Run.Input("wait 2", "orient 44.1 -0.1 0", "wait 1.5", "tap 640 360", "wait 0.1");
 			Assert.True(Shows("DialogText: Skeletons are already dead: save your bullets"));
 		}
 	}

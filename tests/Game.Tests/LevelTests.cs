@@ -76,7 +76,7 @@ namespace Game.Tests
 			Run.Input("click DialogOkButton");
 			EngineLoop.LoadScene("DDDLevel3");
 			Run.Input("wait 9");
-			Assert.False(Shows("DialogOkButton") || EngineLoop.Live<DialogController>().First().IsDialogShowing());
+			Assert.False(Commands.Screen().Any(s => s.StartsWith("DialogText:")) || EngineLoop.Live<DialogController>().First().IsDialogShowing());
 		}
 
 		[Fact]
@@ -87,10 +87,10 @@ namespace Game.Tests
 			Run.Input("wait 9");
 			Assert.True(rig.body.transform.position.z < 3);
 			Assert.Equal(270f, arrow.localEulerAngles.z, 0);
-			Run.Input("wait 5");
-			Assert.Equal(12f, rig.body.transform.position.z, 0);
+			Run.Input("wait 5.5");
+			Assert.Equal(11f, rig.body.transform.position.z, 0);
 			Assert.Equal(315f, arrow.localEulerAngles.z, 0);
-			Run.Input("wait 11");
+			Run.Input("wait 10.5");
 			Assert.DoesNotContain("Level Complete", Run.Output());
 			Assert.InRange(rig.body.transform.eulerAngles.y, 40f, 60f);
 			Run.Input("wait 3");

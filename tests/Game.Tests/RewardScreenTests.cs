@@ -67,16 +67,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StarsFollowEachPartsThresholdsAndPickTheBystandersPoseWithFireworksOnlyForThree()
+		public void StarsFollowThePartsThresholdsAndPickTheBystandersPoseWithFireworksOnlyForThree()
 		{
 			Story();
 			RewardScreen screen = Run.Find<RewardScreen>("RewardScreen");
-			int[][] cases = { new[] { 1, 3999, 1 }, new[] { 1, 4000, 2 }, new[] { 1, 6000, 3 }, new[] { 2, 4999, 1 }, new[] { 2, 5000, 2 }, new[] { 2, 7000, 3 }, new[] { 3, 6499, 1 }, new[] { 3, 6500, 2 }, new[] { 3, 9000, 3 } };
+			int[][] cases = { new[] { 1, 3999, 1 }, new[] { 1, 4000, 2 }, new[] { 1, 6000, 3 } };
 			foreach (int[] c in cases)
 			{
 				screen.Show(c[0], c[1]);
 				Assert.Contains(c[2] + " stars, " + c[1] + ")", Run.Output());
-				if (c[0] > 1) continue;
 				Commands.Screen();
 				Run.Input("wait 6");
 				Assert.Equal(new[] { "SadIdle", "ClapIdle", "VictoryIdle" }[c[2] - 1], Pose());

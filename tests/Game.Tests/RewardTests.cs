@@ -103,6 +103,7 @@ namespace Game.Tests
 			Run.Input("wait 4");
 			Assert.Contains(Commands.Screen(), s => s == "Explosion(Clone) played Explosion");
 			Assert.True(health.GetHealthPercentage() < 1);
+			Assert.False(Run.Find<EnemyBase>("SkeletonBase").IsEnemyDead());
 		}
 	}
 }

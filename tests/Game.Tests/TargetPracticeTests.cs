@@ -161,10 +161,10 @@ namespace Game.Tests
 			Assert.True(Shows("PartTitle: Tin Cans"));
 			Transform body = GameObject.FindGameObjectWithTag("player").transform;
 			Run.Input("wait 14");
-			Assert.InRange(body.position.z, 3.5f, 4);
+			Assert.Equal(3f, body.position.z, 0);
 			Run.Input("wait 12");
 			Assert.Contains("Level Complete", Run.Output());
-			Assert.InRange(body.position.z, 5.5f, 6);
+			Assert.Equal(5f, body.position.z, 0);
 			Run.Input("wait 2.1");
 			Assert.True(Shows("Music sounds RewardMusic"));
 			Assert.True(Shows("RewardText: $0"));
