@@ -595,8 +595,8 @@ public class AndroidNativeSensors : MonoBehaviour {
 									}
 								}
 								
-								// Heading relative to the starting direction.
-								sensorOrientation -= centerOrientation;
+								// Heading relative to the starting direction, from -180 to 180.
+								sensorOrientation = Mathf.DeltaAngle(centerOrientation, sensorOrientation);
 								
 								float curOrientation = this.transform.localEulerAngles.y;
 								

@@ -26,8 +26,7 @@ public class BulletHoles : MonoBehaviour {
 			effectClone.transform.up = hit.normal;
 			
 			if(hitOffset != 0) {
-				// The offset follows this component's own up axis, not the surface normal.
-				effectClone.transform.position += transform.up * hitOffset;
+				effectClone.transform.position += hit.normal * hitOffset;
 			}
 			// After the normal has been aligned, a turn of -90 degrees about local X re-orients
 			// the effect.
@@ -49,7 +48,7 @@ public class BulletHoles : MonoBehaviour {
 				bulletHoleClone.transform.up = hit.normal;
 				
 				if(hitOffset != 0) {
-					bulletHoleClone.transform.position += transform.up * hitOffset;
+					bulletHoleClone.transform.position += hit.normal * hitOffset;
 				}
 			}
 		}

@@ -46,6 +46,8 @@ public class FlashObject : MonoBehaviour {
 		this.surpress = surpress;
 		if(surpress) {
 			enableChildren(gameObject.transform, false);
+		} else if(flashState == FLASH_STATE_ON && !isFlashing) {
+			enableChildren(gameObject.transform, true);
 		}
 	}
 	

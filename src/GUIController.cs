@@ -337,7 +337,10 @@ public class GUIController : MonoBehaviour
     if (levelPartOverride > 0)
     {
       currentLevelPart = levelPartOverride;
-      saveData.SetLevelPart(currentLevelPart);
+      if(saveData != null)
+      {
+        saveData.SetLevelPart(currentLevelPart);
+      }
     }
     // The item button starts hidden when the inventory is empty; SetItemButton shows it again once
     // an item with stock is set.
@@ -410,7 +413,10 @@ public class GUIController : MonoBehaviour
       {
         saveData.SetPref("RecenterHelpShown", true);
       }
-      analytics.recordOneTimeUserMetric("RecenterHelpShown");
+      if(analytics != null)
+      {
+        analytics.recordOneTimeUserMetric("RecenterHelpShown");
+      }
       return true;
     }
     return false;
@@ -1057,7 +1063,10 @@ public float getDefaultDifficulty()
         {
           saveData.SetPref("SwipeRightHintShown", true);
         }
-        analytics.recordOneTimeUserMetric("HandSwipeRightHintShown");
+        if(analytics != null)
+        {
+          analytics.recordOneTimeUserMetric("HandSwipeRightHintShown");
+        }
         return true;
       }
     }
@@ -1369,8 +1378,11 @@ public float getDefaultDifficulty()
     }
     // Movement starts 0.1 seconds later on scaled time.
     StartCoroutine(StartMovementDelayed(0.1f));
-    analytics.recordScreenView("StartLevelPart_" + Application.loadedLevelName + "_" + part);
-    analytics.recordOneTimeUserMetric("StartLevelPart_" + Application.loadedLevelName + "_" + part);
+    if(analytics != null)
+    {
+      analytics.recordScreenView("StartLevelPart_" + Application.loadedLevelName + "_" + part);
+      analytics.recordOneTimeUserMetric("StartLevelPart_" + Application.loadedLevelName + "_" + part);
+    }
   }
   
   private IEnumerator StartMovementDelayed(float delay)
@@ -1415,7 +1427,7 @@ public float getDefaultDifficulty()
   
   public void ReturnToMainMenu()
   {
-    if(mainMenuLevel != null)
+    if(!string.IsNullOrEmpty(mainMenuLevel))
     {
       if (isPaused && pauseScreen != null)
       {
@@ -1440,7 +1452,7 @@ public float getDefaultDifficulty()
   private IEnumerator ReturnToMainMenuDelayed(float delay)
   {
     yield return new WaitForSeconds (delay);
-    if(mainMenuLevel != null)
+    if(!string.IsNullOrEmpty(mainMenuLevel))
     {
       // The host hears onLevelEnd and onExitGame before the progress bar and interstitial are
       // requested and the main menu scene loads.

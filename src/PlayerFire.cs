@@ -148,7 +148,7 @@ public class PlayerFire : MonoBehaviour
 	
 		if( gunCylinder != null) {
 			
-			if (specialBulletCount > 0) {
+			if (specialBulletCount > 0 && gunCylinder.isClosed() && (!reloadRequired || gunCylinder.getBulletsLeft() > 0)) { // only a shot that fires uses one
 				isSpecialBullet = true;
 				specialBulletCount--;
 				if( specialBulletCount <= 0 ) {
@@ -280,7 +280,7 @@ public class PlayerFire : MonoBehaviour
 		GameObject hitEffect = (GameObject) Instantiate(hitEffectPrefab, hit.point, transform.rotation);
 		hitEffect.transform.up = hit.normal; // rotate parallel to surface
 		if( hitOffset != 0 ) { // move up from surface from collision normal
-			hitEffect.transform.position += transform.up * hitOffset;
+			hitEffect.transform.position += hit.normal * hitOffset;
 		}
 		hitEffect.transform.Rotate(new Vector3(-90,0,0)); // rotate texture to vertical in plane
 	}

@@ -141,9 +141,9 @@ public class PlayerHealth : MonoBehaviour
 		}
 
 		float healthPercentage = health / initialHealth; // save current health percentage
-		initialHealth = defaultHealth - ((2*defaultHealth/3) * guiController.GetDifficulty()); // adjust initial health
+		initialHealth = defaultHealth - ((2*defaultHealth/3) * difficulty); // adjust initial health
 		health = healthPercentage * initialHealth;  // keep same health percentage
-		Debug.Log ("Difficulty: " + guiController.GetDifficulty() + "Initial Health: " + initialHealth);
+		Debug.Log ("Difficulty: " + difficulty + "Initial Health: " + initialHealth);
 	}
 	
 	void onMultiplayerStartReceived() {
@@ -438,7 +438,7 @@ public class PlayerHealth : MonoBehaviour
 
 	private void ReturnToMainMenu()
 	{
-		if (mainMenuLevel != null) {
+		if (!string.IsNullOrEmpty(mainMenuLevel)) {
 			if ( Application.platform == RuntimePlatform.Android ) {
 				AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 				if( jc != null ) {

@@ -109,6 +109,10 @@ public class PlayerMovementTarget : MonoBehaviour
     {
         foreach(GameObject enemyObject in enemiesToActivate)
         {
+            if (enemyObject == null)
+            {
+                continue;
+            }
             EnemyControllerScript enemyController = enemyObject.GetComponent<EnemyControllerScript>();
             if (enemyController != null && !enemyController.IsDead())
             {
@@ -125,6 +129,10 @@ public class PlayerMovementTarget : MonoBehaviour
     {
         foreach (GameObject enemyObject in enemiesToDeactivate)
         {
+            if (enemyObject == null)
+            {
+                continue;
+            }
             EnemyControllerScript enemyController = enemyObject.GetComponent<EnemyControllerScript>();
             if (enemyController != null)
             {

@@ -122,6 +122,10 @@ public class TouchTracker
 				lastXPos = xPosition;
 				lastYPos = yPosition;
 			}
+			else if (touch.phase == TouchPhase.Canceled)
+			{
+				swipeStarted = false;
+			}
 		}
 		
 		// A tap lasts between 0.03 and 0.5 s and is neither a strafe nor a swipe. The check reads

@@ -116,6 +116,9 @@ namespace Game.Tests
 			Transform camera = rig.camera.transform;
 			Run.Input("orient 0 30 0", "wait 1");
 			Assert.Equal(33f, camera.localEulerAngles.x, 0);
+			// Turning a little across north turns the camera a little, not the long way round.
+			Run.Input("orient 350 30 0", "wait 0.2");
+			Assert.InRange(Mathf.DeltaAngle(0, camera.localEulerAngles.y), -10f, 0f);
 			Run.Input("orient 20 30 0", "wait 1");
 			Assert.Equal(20f, camera.localEulerAngles.y, 0);
 			Run.Input("touch 1 began 640 400", "touch 1 moved 700 420", "touch 1 moved 760 440", "touch 1 ended 760 440", "wait 0.5");
@@ -159,6 +162,7 @@ namespace Game.Tests
 		{
 			LevelRig rig = Ready();
 			for (int i = 0; i < 6; i++) Run.Input("tap 640 360", "wait 0.3");
+			Assert.Equal(0f, Mathf.DeltaAngle(0, rig.camera.GetComponentsInChildren<GunCylinder>()[0].transform.localEulerAngles.z), 1);
 			Run.Output();
 			Commands.Screen();
 			Run.Input("tap 640 360", "wait 0.3");
@@ -167,6 +171,23 @@ namespace Game.Tests
 			Run.Input("click DialogOkButton", "tap 640 360", "wait 0.1");
 			Assert.True(Shows("ReloadText: Tip the phone down to reload"));
 			Assert.Contains("activity: recordAnalytics(Reload, ReloadMessage)", Run.Output());
+
+			// Shown steadily, it comes back when the recenter help stops hiding it.
+			rig.guiController.reloadMessage.GetComponent<FlashObject>().Show();
+			rig.guiController.PlayHandSwipeSideToSide();
+			Run.Input("wait 7.5");
+			Assert.True(Shows("ReloadText: Tip the phone down to reload"));
+		}
+
+		[Fact]
+		public void OnlyAShotThatFiresUsesASpecialBullet()
+		{
+			LevelRig rig = Ready();
+			rig.guiController.SetBullets((BulletItem) rig.guiController.inventoryController.inventoryItems.First(i => i.itemId == "ExplosiveBullets"));
+			Run.Input("tap 640 360", "tap 640 360", "wait 0.5");
+			Assert.True(Shows("BulletCount: 5"));
+			Run.Input("orient 0 80 0", "wait 1.5", "tap 640 360", "wait 0.3");
+			Assert.True(Shows("BulletCount: 5"));
 		}
 
 		[Fact]
