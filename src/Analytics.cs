@@ -55,7 +55,9 @@ public class Analytics : MonoBehaviour
 					// Resolved by name on the Java side, so the activity must define
 					// recordScreenViewAnalytics taking one string.
 					playerActivity.Call ("recordScreenViewAnalytics", screenName);
+					playerActivity.Dispose();
 				}
+				jc.Dispose();
 			}
 		} 
 	}
@@ -80,7 +82,9 @@ public class Analytics : MonoBehaviour
 					// two to four arguments, so the activity needs a matching overload for each
 					// argument list used.
 					playerActivity.Call ("recordAnalytics", category, action);
+					playerActivity.Dispose();
 				}
+				jc.Dispose();
 			}
 		} 
 	}
@@ -102,7 +106,9 @@ public class Analytics : MonoBehaviour
                 if (playerActivity != null)
 				{
 					playerActivity.Call ("recordAnalytics", category, action, label);
+					playerActivity.Dispose();
 				}
+				jc.Dispose();
 			}
 		} 
 	}
@@ -126,7 +132,9 @@ public class Analytics : MonoBehaviour
 					// The int goes across as a Java int, so the Java overload must take (String,
 					// String, int).
 					playerActivity.Call ("recordAnalytics", category, action, value);
+					playerActivity.Dispose();
 				}
+				jc.Dispose();
 			}
 		} 
 	}
@@ -148,7 +156,9 @@ public class Analytics : MonoBehaviour
                 if (playerActivity != null)
 				{
 					playerActivity.Call ("recordAnalytics", category, action, label, value);
+					playerActivity.Dispose();
 				}
+				jc.Dispose();
 			}
 		} 
 	}
@@ -172,7 +182,9 @@ public class Analytics : MonoBehaviour
 					// Whether the metric is kept to one time is left to the Java side; nothing
 					// here tracks repeats.
 					playerActivity.Call ("recordOneTimeUserMetric", action);
+					playerActivity.Dispose();
 				}
+				jc.Dispose();
 			}
 		} 
 		
@@ -198,7 +210,9 @@ public class Analytics : MonoBehaviour
                 if (playerActivity != null)
 				{
 					nativeCodeAvailable = playerActivity.Call<bool>("nativeCodeAvailable");
+					playerActivity.Dispose();
 				}
+				jc.Dispose();
 			}
 		} 
 	}

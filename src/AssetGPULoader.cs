@@ -18,6 +18,10 @@ public class AssetGPULoader : MonoBehaviour {
         activeCamera.targetTexture = _rt;
     }
  
+    void OnDestroy(){
+        _rt.Release();
+    }
+ 
 	// Use this for initialization
 	void Start () {
 	 
@@ -30,12 +34,13 @@ public class AssetGPULoader : MonoBehaviour {
           
     /// The core functionality of this algo
     private void SnapshotObject(GameObject obj){
-        // Puts the camera half a unit above the object, aims it at the object, renders one frame,
-        // then clears the camera's target texture and the active render texture.
+        // Puts the camera half a unit above the object, aims it at the object, renders one frame
+        // into the texture, then clears the camera's target texture and the active render texture.
         Vector3 pos = obj.transform.position;
         pos += new Vector3(0, .5f, 0);
         activeCamera.transform.position = pos;
         activeCamera.transform.LookAt(obj.transform.position);
+        activeCamera.targetTexture = _rt;
         activeCamera.Render();
         RenderTexture.active = _rt;
         activeCamera.targetTexture = null;

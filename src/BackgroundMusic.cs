@@ -99,7 +99,9 @@ public class BackgroundMusic : MonoBehaviour {
 	}
 
 	IEnumerator PlayClipDelayed(AudioClip audioClip, float delay) {
+		float clipMaxVolume = maxVolume;
 		yield return new WaitForSeconds(delay);
+		maxVolume = clipMaxVolume;
 		PlayClip(audioClip);
 	}
 
@@ -133,11 +135,11 @@ public class BackgroundMusic : MonoBehaviour {
 		
 		// Each pass raises lerpIndex by step per second, and the loop ends once it passes the
 		// target volume, so the fade takes about fadeTime seconds.
-		while(lerpIndex <= targetVolume) {
+		while(lerpIndex < targetVolume) {
 			lerpIndex += step * Time.deltaTime;
-			audio.volume = Mathf.Lerp(0, lerpIndex, lerpIndex);
+			audio.volume = Mathf.Lerp(0, targetVolume, lerpIndex / targetVolume);
 			
-			yield return new WaitForSeconds(step * Time.deltaTime);
+			yield return null;
 		}		
 	}
 
@@ -155,7 +157,7 @@ public class BackgroundMusic : MonoBehaviour {
 				audio.volume = Mathf.Lerp(initialVolume , 0, lerpIndex);
 			}
 
-			yield return new WaitForSeconds(step * Time.deltaTime);
+			yield return null;
 		}		
 	}
 }

@@ -28,7 +28,7 @@ public class BackgroundMusicController : MonoBehaviour {
 				yield return new WaitForSeconds(startDelay);
 			}
 
-			audio.PlayOneShot(backgroundMusic,AudioListener.volume);
+			audio.PlayOneShot(backgroundMusic,1.0f);
 		}
 	}
 }

@@ -18,7 +18,7 @@ public class FadeAudio : MonoBehaviour {
 		while(lerpIndex <= 1.0f) {
 			lerpIndex += step * Time.deltaTime;
 			audio.volume = Mathf.Lerp(0.0f, lerpIndex, lerpIndex);
-			yield return new WaitForSeconds(step * Time.deltaTime);
+			yield return null;
 		}
 	}
 
@@ -30,7 +30,7 @@ public class FadeAudio : MonoBehaviour {
 		while(lerpIndex <= 1.0f) {
 			lerpIndex += step * Time.deltaTime;
 			audio.volume = Mathf.Lerp(initialVolume, 0.0f, lerpIndex);
-			yield return new WaitForSeconds(step * Time.deltaTime);
+			yield return null;
 		}
 	}	
 	

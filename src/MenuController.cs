@@ -1232,7 +1232,7 @@ public class MenuController : MonoBehaviour
 				launchingLevel = true;
 			}
 		}
-		else if(menuCamera != null && menuCamera.animation != null && 
+		if(!launchingLevel && menuCamera != null && menuCamera.animation != null && 
 				menuCamera.animation[ANIM_CLOSE_CONTROLS_MENU] != null)
 		{
 			if(menuSwitchSound != null)

@@ -63,6 +63,7 @@ public class ScrollListTouchTracker
 						if (Mathf.Abs(deltaY) > Mathf.Abs(deltaX) || Mathf.Abs(deltaX) < minXSwipeLength)
 						{
 							scrollList.OnVerticalSwipe(deltaX, deltaY, deltaTime);
+							handledSwipe = true;
 						}
 					}
 				}
@@ -87,5 +88,9 @@ public class ScrollListTouchTracker
 				}
 			}
 		}	
+		else if (touch.phase == TouchPhase.Ended)
+		{
+			swipeStarted = false;
+		}
 	}
 }

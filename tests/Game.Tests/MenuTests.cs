@@ -179,6 +179,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheLevelMusicFadesInToItsVolume()
+		{
+			Run.Quiet("DDDLevel3");
+			Run.Input("wait 1");
+			BackgroundMusic music = Run.Find<BackgroundMusic>("Music");
+			music.PlayFadeIn(1);
+			Run.Input("wait 0.5");
+			Assert.InRange(music.audio.volume, 0.1f, 0.2f);
+			Run.Input("wait 0.6");
+			Assert.Equal(0.7f * 0.45f, music.audio.volume, 3);
+		}
+
+		[Fact]
+		public void AQuickVerticalSwipeOverTheInventoryListSelectsNothing()
+		{
+			Run.Quiet("DDDLevel3");
+			Run.Input("wait 1", "orient -12 -0.7 0", "wait 1.5", "tap 640 360", "wait 2", "orient 0 0 0", "wait 1", "click InventoryButton", "wait 0.1");
+			Commands.Screen();
+			Run.Input("swipe 1100 250 1100 397 0.2", "wait 0.6");
+			Assert.DoesNotContain("GUI played Select", Commands.Screen());
+			Assert.True(GameObject.FindGameObjectWithTag("GUI").GetComponent<GUIController>().IsInventoryOpen());
+		}
+
+		[Fact]
 		public void TheIMGUIMenuButtonsLoadTheirLevels()
 		{
 			Menu();

@@ -17,6 +17,7 @@ namespace UnityEngine
 		public RenderTexture(int width, int height, int depth) { }
 		public static RenderTexture active { get; set; }
 		public bool Create() { return true; }
+		public void Release() { }
 	}
 
 	public class Shader : Object
