@@ -1595,6 +1595,8 @@ public class EnemyController : MonoBehaviour {
 
 			if (deathEffect != null) {
 				StartCoroutine(showDeathEffect());
+			} else {
+				sendDeathMessage = true;
 			}
 
 			// Tell the GUIController that we killed a target so that we know

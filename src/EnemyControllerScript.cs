@@ -663,6 +663,11 @@ public class EnemyControllerScript : MonoBehaviour {
 		Debug.Log("OnControllerComplete");
 		if(previousController != null && nextMovementController != null){
 			nextMovementController.StartController(enemyModel);
+			if(!previousController.innocent){
+				nextMovementController.innocent = false;
+				nextMovementController.drawTime = previousController.drawTime;
+				nextMovementController.StartShooting();
+			}
 			previousController.StopController();
 		}else if(destroyOnComplete){
 			Destroy(gameObject);

@@ -72,6 +72,14 @@ namespace Game.Tests
 			Assert.True(health.GetHealthPercentage() > hurt);
 			Assert.Equal(new[] { "GunmanBase 1" }, listener.heard);
 
+			// An enemy with no death effect is reported at once.
+			EnemyController strafer = Base("StraferBase").GetEnemyController();
+			for (int i = 0; i < 100 && ArmState(strafer) != "Aim"; i++) Run.Input("wait 0.1");
+			ObjectMessenger.GetObjectMessenger().RegisterReceiver(listener, Commands.Find("StraferBase"));
+			strafer.deathEffect = null;
+			Kill("StraferBase");
+			Run.Input("wait 0.1");
+			Assert.Equal(new[] { "GunmanBase 1", "StraferBase 1" }, listener.heard);
 		}
 
 		[Fact]

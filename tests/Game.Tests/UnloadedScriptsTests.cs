@@ -100,6 +100,24 @@ namespace Game.Tests
 			Run.Input("wait 3");
 			Assert.True(strafe.IsDead());
 			Assert.Equal(2, player.got.Count);
+
+			// Drawn on its way to the mark, it hands its drawn gun on: the strafer keeps shooting, and a kill scores by the first draw.
+			Run.Scene("Empty");
+			player = Solid("Player", "MainCamera", 0, 0, 3);
+			score = Scenes.Obj("Score", null, "ScoreText").Add<Noted>();
+			model = At("Model", 0, 0, 8);
+			model.transform.eulerAngles = new Vector3(0, 180, 0);
+			Model(model, "0:Base Layer.Idle", "0:Base Layer.Locomotion:Speed", "0:Base Layer.Strafe:Strafe", "1:RightArm.Holster", "1:RightArm.Aim:DrawPistol");
+			model.Add<CharacterAnimationScript>(c => { c.rightGunAimPoint = At("AimPoint", 0.3f, 1.4f, 0, model).transform; c.rightGunIKTarget = At("IKTarget", 0.3f, 1.4f, 0.5f, model).transform; });
+			strafe = At("Strafer", 0, 1.4f, 0, model).Add<EnemyStrafeController>(c => { c.target = player.transform; c.leftStopPoint = At("Left", 2, 0, 6).transform; c.aimError = 0; c.maxRandShootDelay = 0; });
+			At("ToMark", 0, 1.4f, 0, model).Add<EnemyMoveToTargetController>(c => { c.enemyModel = model; c.target = player.transform; c.moveTarget = At("Mark", 0, 0, 6).transform; c.moveSpeed = 1; c.moveWhileShooting = true; c.aimError = 0; c.maxRandShootDelay = 0; c.nextMovementController = strafe; });
+			Run.Input("wait 3");
+			Assert.Contains("OnControllerComplete", Log());
+			player.got.Clear();
+			Run.Input("wait 2");
+			Assert.NotEmpty(player.got);
+			strafe.gameObject.SendMessage("HeadWasHit");
+			Assert.Equal(new[] { "AddToScore 150" }, score.got);
 		}
 
 		private static GameObject Cowboy(string name, float x, Transform target, bool multiplayer)
