@@ -101,6 +101,7 @@ public class ProjectileController : MonoBehaviour
             float zOffset = Random.Range(-1 * RandomPositionRange, RandomPositionRange);
             float rotationOffset = Random.Range(-1 * RotationOffsetRange, RotationOffsetRange);
             Vector3 launcherPosition = transform.position;
+            Quaternion launcherRotation = transform.rotation;
 
             transform.Translate(new Vector3(xOffset, yOffset, zOffset));
             transform.LookAt(targetPosition);
@@ -111,7 +112,7 @@ public class ProjectileController : MonoBehaviour
                                           transform.rotation.w);
 
             transform.position = launcherPosition;
-            transform.Rotate(new Vector3(0, -1 * rotationOffset, 0));
+            transform.rotation = launcherRotation;
         }
 
         for (int i = 0; i < ProjectileCount; i++)
@@ -123,7 +124,7 @@ public class ProjectileController : MonoBehaviour
 
     private void launch(int projectileCount)
     {
-        if (Projectile != null && Target != null)
+        if (Projectile != null)
         {
             Object projectileObject = Instantiate(Projectile, positions[projectileCount], rotations[projectileCount]);
             if (projectileObject is GameObject)

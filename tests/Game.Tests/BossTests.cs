@@ -71,6 +71,19 @@ namespace Game.Tests
 			Assert.InRange(model.localEulerAngles.y, 88f, 92f);
 		}
 
+		[Fact]
+		public void TheLauncherThrowsAtItsAlternateTargetWithoutAMainOneAndStaysAsItStood()
+		{
+			Boss();
+			ProjectileController launcher = Run.Find<ProjectileController>("FireballLauncher");
+			launcher.Target = null;
+			launcher.SetAlternateTarget(GameObject.FindGameObjectWithTag("MainCamera"));
+			Run.Input("wait 1.5");
+			Assert.NotNull(Commands.Find("Fireball(Clone)"));
+			Assert.Equal(new Vector3(-8, 3, 8), launcher.transform.position);
+			Assert.Equal(Vector3.zero, launcher.transform.eulerAngles);
+		}
+
 		private static Struck Thing(string tag, Vector3 position) { return Run.Thing(tag, position, new Vector3(0.5f, 0.5f, 0.5f)); }
 
 		[Fact]
