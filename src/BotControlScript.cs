@@ -175,13 +175,13 @@ public class BotControlScript : MonoBehaviour
 		else
 		{
 			// When not aiming, the start factor is reset so that the next aim blends in again, and
-			// the IK weights drop straight to zero.
+			// the IK weights blend out to zero.
 			aimStartTime = 0;
 			
 			//set the weight of the ik aiming smoothly
 			aimIKWeight = Mathf.Lerp(aimIKWeight, 0, aimStopTime);
-			anim.SetIKPositionWeight (AvatarIKGoal.RightHand, 0);
-			anim.SetIKRotationWeight (AvatarIKGoal.RightHand, 0);
+			anim.SetIKPositionWeight (AvatarIKGoal.RightHand, aimIKWeight);
+			anim.SetIKRotationWeight (AvatarIKGoal.RightHand, aimIKWeight);
 			aimStopTime += Time.deltaTime * aimSmoother;
 		}
 	}
@@ -445,6 +445,7 @@ public class BotControlScript : MonoBehaviour
 			// Shoots only while aiming is allowed and the character is alive. The flag stays true
 			// for 0.1 s, then recoil for 0.3 s, and OnAnimatorIK reads both.
 			shooting = true;
+			anim.SetBool("Shoot", true);
 			yield return new WaitForSeconds(0.1f);
 			
 			shooting = false;

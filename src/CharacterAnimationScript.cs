@@ -440,11 +440,11 @@ public class CharacterAnimationScript : MonoBehaviour
 		} else {
 			aimStartTime = 0.0f;
 			aimIKWeight = Mathf.Lerp (aimIKWeight, 0.0f, aimStopTime);
-			anim.SetIKPositionWeight (AvatarIKGoal.RightHand, 0);
-			anim.SetIKRotationWeight (AvatarIKGoal.RightHand, 0);
+			anim.SetIKPositionWeight (AvatarIKGoal.RightHand, aimIKWeight);
+			anim.SetIKRotationWeight (AvatarIKGoal.RightHand, aimIKWeight);
 			if (leftGunInfo != null) {
-				anim.SetIKPositionWeight (AvatarIKGoal.LeftHand, 0);
-				anim.SetIKRotationWeight (AvatarIKGoal.LeftHand, 0);
+				anim.SetIKPositionWeight (AvatarIKGoal.LeftHand, aimIKWeight);
+				anim.SetIKRotationWeight (AvatarIKGoal.LeftHand, aimIKWeight);
 			}
 			aimStopTime += Time.deltaTime * aimSmoother;
 
@@ -971,10 +971,10 @@ public class CharacterAnimationScript : MonoBehaviour
 		movementSpeed = 0.0f;
 		movementTargetSpeed = 0.0f;
 		charge = false;
-		StopAim ();
 		if (aimTarget != null) {
 			transform.LookAt (aimTarget);
 		}
+		StopAim ();
 		anim.SetBool ("Die", true);
 		anim.SetFloat ("StrafeSpeed", 0.0f);
 		anim.SetFloat ("Speed", 0.0f);
@@ -1001,6 +1001,7 @@ public class CharacterAnimationScript : MonoBehaviour
 	public void Move (float movementSpeed)
 	{
 		SetStandardIdle ();
+		charge = false;
 		
 		//to make the lerp smooth, set the initial movement speed to be the current movement before setting the new movement target		
 		initialMovementSpeed = this.movementSpeed;
@@ -1224,6 +1225,7 @@ public class CharacterAnimationScript : MonoBehaviour
 	public void StartMeleeAttack ()
 	{
 		anim.SetBool ("Charge", true);
+		charge = true;
 		anim.SetBool ("MeleeAttack", true);
 	}
 

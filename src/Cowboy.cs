@@ -96,6 +96,7 @@ public class Cowboy : MonoBehaviour {
 
 						// try bullet at start, so player gets a taste
 						Shoot ();
+						bulletsLeft--;
 					}
 				} else {
 					

@@ -123,7 +123,7 @@ public class EnemyBossBase : EnemyBase {
 	}
 	
 	override public void OnInitBase() {
-		base.OnInit();
+		base.OnInitBase();
 		// turn to target in idle
 		SetEnemyTurnToTargetOnIdle(false);
 		
@@ -401,6 +401,7 @@ public class EnemyBossBase : EnemyBase {
 				if (targetFacing == AimQuadrant.left || targetFacing == AimQuadrant.right) {
 					RotateToQuadrant(targetFacing);
 					EnemyMoveTrack(.25f);
+					enemyState = MOVING_FORWARD;
 				}
 				else {
 					StopMovement();
@@ -418,6 +419,7 @@ public class EnemyBossBase : EnemyBase {
 				if (targetFacing == AimQuadrant.left || targetFacing == AimQuadrant.right) {
 					RotateToQuadrant(targetFacing);
 					EnemyMoveTrack(-1f);
+					enemyState = MOVING_BACK;
 				}
 				else {
 					StopMovement();
@@ -700,7 +702,7 @@ public class EnemyBossBase : EnemyBase {
 		if (targetAngle < 0) {
 			targetAngle += 360;	
 		} else if (targetAngle > 360) {
-			targetAngle = targetAngle - 360;
+			targetAngle = targetAngle % 360;
 		}
 		
 		if (targetAngle > 45) {

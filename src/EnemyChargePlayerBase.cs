@@ -58,6 +58,7 @@ public class EnemyChargePlayerBase : EnemyBase {
 	
 	override public void OnDeactivate() {
 		EnemyStopMovement();
+		stopped = false;
 		
 		base.OnDeactivate();
 	}

@@ -320,6 +320,7 @@ public class EnemyController : MonoBehaviour {
 		leftGunAimPoint = null;
 		leftGunAimPos = null;
 
+		ShowDownArrow(false);
 		downArrowInstance = null;
 		downArrowYPos = 0.0f;
 		downArrowInitialPos = new Vector3(0.0f, 0.0f, 0.0f);
@@ -443,9 +444,9 @@ public class EnemyController : MonoBehaviour {
 		}
 
 		characterAnimation = enemyModel.GetComponent<CharacterAnimationScript>();
-		characterAnimation.InitCharacterAnimation();
 
 		if (characterAnimation != null) {
+			characterAnimation.InitCharacterAnimation();
 			switch (idleType) {
 				case IdleType.standard:
 					characterAnimation.SetStandardIdle();
@@ -1056,7 +1057,7 @@ public class EnemyController : MonoBehaviour {
 			if (gunshotSound != null) {
 				audio.PlayOneShot(gunshotSound, AudioListener.volume);
 			}
-			if (!isMultiplayer() && rightGunAimPos != null) {
+			if (!isMultiplayer() && rightGunAimPos != null && rightGunInfo != null) {
 				for (int projectileNum = 0; projectileNum < rightGunInfo.projectiles; projectileNum++) {
 					Vector3 forwardVector = rightGunAimPos.TransformDirection(Vector3.forward);
 					forwardVector.x += calcAimError(aimError * rightGunInfo.aimModifier, shotNumber) + calcAimError(hitError, shotNumber);

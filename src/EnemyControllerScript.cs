@@ -761,7 +761,9 @@ public class EnemyControllerScript : MonoBehaviour {
 				if(jo != null){
 					int intData = (int)damageData;
 					jo.Call(method,intData);
+					jo.Dispose();
 				}
+				jc.Dispose();
 			}
 		}
 	}

@@ -93,7 +93,7 @@ public class EnemyOldBossBase : EnemyBase {
 	}
 
 	public override void OnInitBase() {
-		base.OnInit ();
+		base.OnInitBase ();
 		
 		enemyModel = GetEnemyModel ();
 		
@@ -326,7 +326,7 @@ public class EnemyOldBossBase : EnemyBase {
 			
 			float angleToPlayerForStrafeRight = GetAngleToTarget ( enemyModel, playerObject.transform.position );
 
-			if ( DidEnemyReachMovementTarget() || ( timeSinceMovementChange > nextMovementChangeTime ) || angleToPlayerForStrafeRight > MAX_STRAFE_ANGLE) {
+			if ( DidEnemyReachMovementTarget() || ( timeSinceMovementChange > nextMovementChangeTime ) || angleToPlayerForStrafeRight > MAX_STRAFE_ANGLE || angleToPlayerForStrafeRight < -1f*MAX_STRAFE_ANGLE) {
 				
 				if ( DidEnemyReachMovementTarget() ) {
 					movedRight = true;

@@ -156,6 +156,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnEnemyGivenAWalkAfterAChargeWalks()
+		{
+			Story(2);
+			Run.Input("wait 0.5");
+			GameObject model = Base("GunmanBase").GetEnemyController().enemyModel;
+			Animator anim = model.GetComponent<Animator>();
+			anim.AddState(0, "Base Layer.Charge", "Charge"); // the charge state of the controller, on top of the others
+			CharacterAnimationScript body = model.GetComponent<CharacterAnimationScript>();
+			body.Charge(1);
+			Run.Input("wait 0.5");
+			Assert.Equal(Animator.StringToHash("Base Layer.Charge"), anim.GetCurrentAnimatorStateInfo(0).nameHash);
+			body.Move(0.5f);
+			Run.Input("wait 0.5");
+			Assert.Equal(Animator.StringToHash("Base Layer.Locomotion"), anim.GetCurrentAnimatorStateInfo(0).nameHash);
+		}
+
+		[Fact]
 		public void WavesFillUpToTheirLimitRefillAsEnemiesDieThenHandOnWhileTheRailWaits()
 		{
 			Story(3);

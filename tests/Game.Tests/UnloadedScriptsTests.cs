@@ -164,7 +164,7 @@ namespace Game.Tests
 		{
 			Run.Scene("Empty");
 			GameObject bot = Scenes.Obj("Bot");
-			Animator anim = Model(bot, "0:Base Layer.Idle", "0:Base Layer.Locomotion:Speed", "0:Base Layer.JumpDown:JumpDown", "0:Base Layer.Hit:Hit", "0:Base Layer.Die:Die", "1:RightArm.Holster", "1:RightArm.Aim:DrawGun", "2:Layer2.Idle", "2:Layer2.Wave:Wave");
+			Animator anim = Model(bot, "0:Base Layer.Idle", "0:Base Layer.Locomotion:Speed", "0:Base Layer.JumpDown:JumpDown", "0:Base Layer.Hit:Hit", "0:Base Layer.Die:Die", "1:RightArm.Holster", "1:RightArm.Aim:DrawGun", "1:RightArm.Shoot:Shoot", "2:Layer2.Idle", "2:Layer2.Wave:Wave");
 			bot.Add<BotControlScript>();
 			bot.Add<AnimTriggers>();
 			At("JumpTrigger", 0, 0, 3).Add<BoxCollider>(c => { c.isTrigger = true; c.size = new Vector3(2, 2, 1); });
@@ -181,7 +181,7 @@ namespace Game.Tests
 			Assert.True(In(anim, 1, "RightArm.Holster") && In(anim, 0, "Base Layer.Idle"));
 			Assert.True(In(anim, 2, "Layer2.Idle"));
 			Run.Input("key x", "wait 0.1", "button Fire2", "button Fire1", "key x", "wait 0.1"); // dead: draws, but neither shoots nor dies again
-			Assert.Equal(new[] { "Shoot Gun", "Holster Gun", "Hit", "Die", "Draw Gun" }, Log().Where(l => l != ""));
+			Assert.Equal(new[] { "Shoot Gun", "Holster Gun", "Reset Gun", "Hit", "Die", "Draw Gun" }, Log().Where(l => l != ""));
 
 			Run.Scene("Empty");
 			GameObject strafer = Scenes.Obj("Strafer");
