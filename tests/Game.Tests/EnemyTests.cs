@@ -39,9 +39,14 @@ namespace Game.Tests
 			PlayerHealth health = Story(2);
 			EnemyBase gunman = Base("GunmanBase");
 			Assert.Null(gunman.GetEnemyController());
+			// A base given its own spawn point spawns its enemy there.
+			Transform spot = Scenes.Obj("BystanderSpot").transform;
+			spot.position = new Vector3(98, 0, 10);
+			Base("BystanderBase").basePosition = spot;
 			Run.Input("wait 0.5");
 			EnemyController enemy = gunman.GetEnemyController();
 			Assert.Equal(new Vector3(100, 0, 13), enemy.enemyModel.transform.position);
+			Assert.Equal(spot.position, Base("BystanderBase").GetEnemyController().enemyModel.transform.position);
 			Assert.Equal("Holster", ArmState(enemy));
 			Run.Input("wait 3.5");
 			Assert.Contains("EnemyThug(Clone) played EnemyActivate", Commands.Screen());
