@@ -144,7 +144,7 @@ public class CardController : MonoBehaviour {
 	}
 	
 	public void ThrowPlayerCard(int cardPos, Transform cardThrowPoint, Vector3 cardTarget) {
-		DeadCard card = playerCards[playerCards.Count-1];
+		DeadCard card = playerCards.Count > cardPos ? playerCards[cardPos] : null;
 		playerCards.Remove(card);
 		
 		if (card != null && cardThrowPoint != null)
@@ -232,12 +232,12 @@ public class CardController : MonoBehaviour {
 		
 		yield return new WaitForSeconds(HoldTime);
 		
-		Vector3 floorPosition = new Vector3(card.transform.position.x, card.transform.position.y + 2f, card.transform.position.z);
+		Vector3 floorPosition = new Vector3(card.transform.position.x, card.transform.position.y - 2f, card.transform.position.z);
 		card.SetFlyTarget(card.transform.position, floorPosition, DropTime);
 		
 		yield return new WaitForSeconds(DropTime);
 		
-		Destroy(card.gameObject);
+		card.gameObject.SetActive(false);
 		
 		if (Lightning != null) {
 			Lightning.SetActive(true);

@@ -148,7 +148,7 @@ public class Stars : MonoBehaviour{
     /// </summary>
     IEnumerator ShowStar(int starIndex)
     {
-        if (starIndex < starsAnimations.Length)
+        if (starIndex < starsAnimations.Length && starIndex < numberOfStars)
         { 
             StartCoroutine(PlayStarSound());
             starsAnimations[starIndex].Play();

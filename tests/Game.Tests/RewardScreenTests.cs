@@ -81,6 +81,9 @@ namespace Game.Tests
 				Assert.Equal(new[] { "SadIdle", "ClapIdle", "VictoryIdle" }[c[2] - 1], Pose());
 				Assert.Equal(c[2] == 3, Commands.Screen().Contains("Fireworks played Fireworks"));
 			}
+			Run.Find<Stars>("Stars").ShowStars(0);
+			Run.Input("wait 0.5");
+			Assert.DoesNotContain(Commands.Screen(), s => s.Contains(" plays StarFly") || s == "Stars played Star");
 		}
 
 		[Fact]

@@ -92,6 +92,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnEnemyCardReceivedAgainAtTheSamePlaceIsThrownAgain()
+		{
+			CardController cards = Street().GetCardController();
+			for (int i = 0; i < 2; i++)
+			{
+				Commands.Screen();
+				cards.ReceiveEnemyCard(0);
+				Run.Input("wait 0.4");
+				Assert.Contains("Deck played CardThrow", Commands.Screen());
+				Run.Input("wait 2.5");
+			}
+		}
+
+		[Fact]
+		public void AKilledEnemysOrbGrowsInBeforeItFlies()
+		{
+			Run.Quiet("DDDLevel3", "LevelPart\tint\t2");
+			Run.Input("wait 4");
+			Run.Find<EnemyBase>("GunmanBase").GetEnemyController().BodyWasHit(new DamageInfo(5));
+			for (int i = 0; i < 40 && Commands.Find("OrbModel") == null; i++) Run.Input("wait 0.1");
+			Run.Input("wait 0.2");
+			Assert.InRange(Commands.Find("OrbModel").transform.localScale.x, 0.1f, 0.5f);
+		}
+
+		[Fact]
 		public void AnEnemyWithCardsThrowsADeadCardThenAFireballBarrageHitsThePlayer()
 		{
 			Run.Scene("DDDLevel3", "ControlsButtonInfoShown\tint\t1", "RecenterHelpShown\tint\t1", "HintShown-HINT_FOLLOW_ARROW\tint\t1", "LevelPart\tint\t3");
