@@ -25,6 +25,7 @@ public class DeadCard : MonoBehaviour {
 	GameObject		hitEffect;
 	Transform		cardText1;
 	Transform		cardText2;
+	GameObject		hitPosition;
 
 	private bool m_built;
 	private bool m_flying;
@@ -67,7 +68,7 @@ public class DeadCard : MonoBehaviour {
 	}
 
 	public void ThrowCard(Transform source, Quaternion initialDirection, Vector3 position, float speed, GameObject hitEffect) {
-		GameObject hitPosition = new GameObject();
+		hitPosition = new GameObject();
 		hitPosition.name = "CardTarget";
 		hitPosition.transform.position = position;
 		ThrowCard(source, initialDirection, hitPosition.transform, speed, hitEffect);
@@ -111,9 +112,9 @@ public class DeadCard : MonoBehaviour {
 		int smooth = stock.Smooth;
 		
 		int n0 = data.VertexList.Count;
-		VertexUV (data, v0, UV(0.0f, 1.0f));
-		VertexUV (data, v1, UV(0.0f, 1.0f));
-		VertexUV (data, v2, UV(1.0f, 0.0f));
+		data.AddVertex (v0, UV(0.0f, 1.0f), color);
+		data.AddVertex (v1, UV(0.0f, 1.0f), color);
+		data.AddVertex (v2, UV(1.0f, 0.0f), color);
 		
 		float stepa = (Mathf.PI / 2.0f) / (smooth + 1);
 		
@@ -540,7 +541,7 @@ public class DeadCard : MonoBehaviour {
 			else
 			{
 				p = m_flyTarget;
-				q = Quaternion.identity;
+				q = Quaternion.Euler(0.0f, -180.0f, 0.0f);
 				
 				// done
 				m_flying = false;
@@ -582,6 +583,8 @@ public class DeadCard : MonoBehaviour {
 	IEnumerator DestroyCard() {
 		yield return new WaitForSeconds(2);
 		Destroy(this.gameObject);
+		Destroy(cardContainer);
+		Destroy(hitPosition);
 	}
 
 	Transform DrawCardText(string text, Color color) {
@@ -612,7 +615,7 @@ public class DeadCard : MonoBehaviour {
 				cardText2.transform.localPosition = new Vector3(0.93f, -(1.30f), -0.020f);
 			}
 		}
-		return cardText;
+		return cardText1;
 	}
 
 	public void SetScaleModifier(float scaleMod) {

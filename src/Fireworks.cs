@@ -26,6 +26,7 @@ public class Fireworks : MonoBehaviour {
 	
 	public void ShowFireworks(bool show) {
 		showingFireworks = show;
+		StopAllCoroutines();
 		
 		// clear existing fireworks
 		for(int i=0; i<fireworksObjects.Length; i++) {

@@ -137,7 +137,7 @@ public class InventoryController : MonoBehaviour {
 		}
 		
 		if (itemAdded == true) {
-			inventoryPanel.UpdateItems();
+			UpdateItems();
 			if (guiController != null) {
 				guiController.UpdateActiveItemCount();
 			}

@@ -63,6 +63,8 @@ namespace UnityEngine
 			object result = EngineLoop.Call(this, methodName, value, value != null);
 			return result is IEnumerator ? StartCoroutine((IEnumerator)result) : null;
 		}
+
+		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this); }
 	}
 
 	public class YieldInstruction { }

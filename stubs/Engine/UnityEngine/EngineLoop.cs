@@ -254,6 +254,11 @@ namespace UnityEngine
 			else if (current is IEnumerator) c.waitFor = Start(c.owner, (IEnumerator)current);
 		}
 
+		internal static void StopCoroutines(MonoBehaviour owner)
+		{
+			foreach (Coroutine c in routines) c.done |= ReferenceEquals(c.owner, owner);
+		}
+
 		internal static void StopCoroutines(GameObject go)
 		{
 			foreach (Coroutine c in routines)
