@@ -139,10 +139,6 @@ public class DeadCard : MonoBehaviour {
 		}
 	}
 	
-	void VertexUV (SubMesh data, Vector3 pos, Vector2 uv) {
-		data.AddVertex (pos, uv, Color.white);
-	}
-	
 	void Square(SubMesh data, Texture2D paperTexture, Vector3 pos, Vector2 size, Color color) {
 		int n0 = data.VertexList.Count;
 		Vector2 uv0=UV0;
