@@ -35,8 +35,6 @@ public class MenuTouchTracker {
 	}
 	
 	public void UpdateTouch(Touch touch) {
-		bool touchEntitled = false;
-		
 		float touchPositionX = touch.position.x / Screen.width;
 		float touchPositionY = touch.position.y / Screen.height;
 		
