@@ -127,10 +127,9 @@ public class ScrollList : MonoBehaviour
 			{
 				Ray touchRay = scrollCamera.ViewportPointToRay(viewportPos);
 				
-				int layerMask2 = layerMask.value;
 				float rayRange = scrollCamera.farClipPlane - scrollCamera.nearClipPlane;
 				RaycastHit hit;
-				bool didHit = Physics.Raycast(touchRay, out hit, rayRange, layerMask2);
+				bool didHit = Physics.Raycast(touchRay, out hit, rayRange, layerMask.value);
 				if (didHit)
 				{
 					return new HitInfo(hit);
