@@ -386,19 +386,19 @@ public class DeadCard : MonoBehaviour {
 		float hm1 = hm - Stock.Border.y;
 		
 		
-		Vector3 v0 = (Vector2)new Vector2(-wm1, hm1);
-		Vector3 v1 = (Vector2)new Vector2(wm1, hm1);
-		Vector3 v2 = (Vector2)new Vector2(wm1, -hm1);
-		Vector3 v3 = (Vector2)new Vector2(-wm1, -hm1);
+		Vector3 v0 = new Vector2(-wm1, hm1);
+		Vector3 v1 = new Vector2(wm1, hm1);
+		Vector3 v2 = new Vector2(wm1, -hm1);
+		Vector3 v3 = new Vector2(-wm1, -hm1);
 		
-		Vector3 v4 = (Vector2)new Vector2(-wm1, hm);
-		Vector3 v5 = (Vector2)new Vector2(wm1, hm);
-		Vector3 v67 = (Vector2)new Vector2(wm, hm1);
-		Vector3 v76 = (Vector2)new Vector2(wm, -hm1);
-		Vector3 v8 = (Vector2)new Vector2(wm1, -hm);
-		Vector3 v9 = (Vector2)new Vector2(-wm1, -hm);
-		Vector3 vAB = (Vector2)new Vector2(-wm, -hm1);
-		Vector3 vBA = (Vector2)new Vector2(-wm, hm1);
+		Vector3 v4 = new Vector2(-wm1, hm);
+		Vector3 v5 = new Vector2(wm1, hm);
+		Vector3 v67 = new Vector2(wm, hm1);
+		Vector3 v76 = new Vector2(wm, -hm1);
+		Vector3 v8 = new Vector2(wm1, -hm);
+		Vector3 v9 = new Vector2(-wm1, -hm);
+		Vector3 vAB = new Vector2(-wm, -hm1);
+		Vector3 vBA = new Vector2(-wm, hm1);
 
 		Vector3 vhl=new Vector3(-wm1, 0.0f, 0.0f);
 		Vector3 vhr=new Vector3(wm1, 0.0f, 0.0f);
