@@ -338,7 +338,7 @@ public class CardController : MonoBehaviour {
 			deadCardModel.TryBuild();
 			cardShell.transform.position = new Vector3(cardShell.transform.parent.position.x, cardShell.transform.parent.position.y, cardShell.transform.parent.position.z);
 			cardShell.transform.localScale = new Vector3(scale, scale, scale);
-			deadCardModel.SetScaleModifier(scale / 0.065f);
+			deadCardModel.SetScaleModifier(scale / DeadCard.DEFAULT_CARD_SCALE);
 			cardShell.transform.Rotate(new Vector3(0, 180, 0));
 			return  deadCardModel;
 		}			
