@@ -898,7 +898,7 @@ public class MenuController : MonoBehaviour
 		
 		if(!foundAnimEnd)
 		{
-			float moveAmount = moveSign * Mathf.Sqrt(deltaX*deltaX + deltaY*deltaY) * 1.5f;
+			float moveAmount = moveSign * Mathf.Sqrt(deltaX*deltaX + deltaY*deltaY) * ANIM_SPEED_ADJUST;
 			float timeSinceLastUpdate = Time.time - lastTouchMotionTime;
 			if(lastTouchMotionTime > 0.0f && timeSinceLastUpdate > 0.0f)
 			{
