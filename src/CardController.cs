@@ -304,7 +304,7 @@ public class CardController : MonoBehaviour {
    			cardObject.transform.parent = parent.transform;
 			cardModel.TryBuild();
 			cardObject.transform.position = new Vector3(cardObject.transform.parent.position.x, cardObject.transform.parent.position.y, cardObject.transform.parent.position.z);
-			cardObject.transform.localScale = new Vector3(0.065f,0.065f,0.065f);
+			cardObject.transform.localScale = new Vector3(DeadCard.DEFAULT_CARD_SCALE, DeadCard.DEFAULT_CARD_SCALE, DeadCard.DEFAULT_CARD_SCALE);
 			cardObject.transform.Rotate(new Vector3(0, 180, 0));
 			
 			return cardModel;
