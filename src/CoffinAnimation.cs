@@ -74,16 +74,16 @@ public class CoffinAnimation : MonoBehaviour {
 	
 	public void OpenCoffin() 
 	{
-		bool allTargetsDestroyed = false;
+		bool anyTargetActive = false;
 		foreach(GameObject target in activateWhenOpened)
 		{
 			if(target.activeInHierarchy)
 			{
-				allTargetsDestroyed = true;
+				anyTargetActive = true;
 			}
 		}
 		
-		if(allTargetsDestroyed)
+		if(anyTargetActive)
 		{
 			if(openSound != null)
 			{

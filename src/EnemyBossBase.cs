@@ -172,7 +172,7 @@ public class EnemyBossBase : EnemyBase {
 		Quaternion finalTurnDirection = Quaternion.LookRotation(targetDirection);
 		
         float targetAngle = finalTurnDirection.eulerAngles.y;
-		float channelAngle = enemyModel.transform.localRotation.eulerAngles.y + base.transform.localRotation.eulerAngles.y;
+		float enemyAngle = enemyModel.transform.localRotation.eulerAngles.y + base.transform.localRotation.eulerAngles.y;
 		
 		AimQuadrant aimQuadrant = GetAimQuadrant( targetAngle );
 		AimQuadrant facingQuadrant = GetFacingQuadrant(enemyModel.transform.localRotation.eulerAngles.y);
@@ -649,8 +649,8 @@ public class EnemyBossBase : EnemyBase {
         Quaternion finalTurnDirection = Quaternion.LookRotation(targetDirection);
 		
         float targetAngle = finalTurnDirection.eulerAngles.y;
-        float channelAngle = Quaternion.LookRotation(enemyModel.transform.forward).eulerAngles.y;
-        float angleDelta = Mathf.DeltaAngle( targetAngle, channelAngle );
+        float enemyAngle = Quaternion.LookRotation(enemyModel.transform.forward).eulerAngles.y;
+        float angleDelta = Mathf.DeltaAngle( targetAngle, enemyAngle );
 		
 		return angleDelta;
 	}
@@ -663,8 +663,8 @@ public class EnemyBossBase : EnemyBase {
         Quaternion finalTurnDirection = Quaternion.LookRotation(targetDirection);
 		
         float targetAngle = finalTurnDirection.eulerAngles.y;
-        float channelAngle = Quaternion.LookRotation(enemyModel.transform.forward).eulerAngles.y;
-		float angleDelta = Mathf.DeltaAngle( targetAngle, channelAngle );
+        float enemyAngle = Quaternion.LookRotation(enemyModel.transform.forward).eulerAngles.y;
+		float angleDelta = Mathf.DeltaAngle( targetAngle, enemyAngle );
 		
 		
 		float additionalAngle = enemyModel.transform.localRotation.eulerAngles.y - initialEnemyAngle;

@@ -575,7 +575,7 @@ public class EnemyControllerScript : MonoBehaviour {
 			float delta = Time.time - drawTime;
 			Color color;
 			int points = 0;
-			string result = string.Empty;
+			string bonusText = string.Empty;
 			if(dieSound != null && playHitSounds){
 				audio.PlayOneShot(dieSound, AudioListener.volume);
 			}
@@ -585,7 +585,7 @@ public class EnemyControllerScript : MonoBehaviour {
 			if(delta <= quickShotTime){
 				points += quickShotPoints;
 				color = Color.blue;
-				result = "Quick Shot!";
+				bonusText = "Quick Shot!";
 			}else if(delta >= slowShotTime){
 				points += slowShotPoints;
 				color = Color.yellow;
@@ -595,9 +595,9 @@ public class EnemyControllerScript : MonoBehaviour {
 			}
 			if(headShot){
 				points += headShotBonus;
-				result = "Head Shot!";
+				bonusText = "Head Shot!";
 			}
-			this.AwardPoints(points,result,color);
+			this.AwardPoints(points,bonusText,color);
 			if(deathEffect != null){
 				StartCoroutine(this.showDeathEffect());
 			}

@@ -326,7 +326,7 @@ public class EnemyMultiplayerBase : EnemyBase {
 		}
 		
 		// check distance to move target
-		float enemyDistFromPlayer = Vector3.Distance(enemyModel.transform.position, moveTarget.position);
+		float moveTargetDistance = Vector3.Distance(enemyModel.transform.position, moveTarget.position);
 		
 		// get rotation to target
 		Vector3 targetDirection = trackTarget.position - enemyModel.transform.position;

@@ -122,11 +122,11 @@ public class ProjectileController : MonoBehaviour
         }
     }
 
-    private void launch(int projectileCount)
+    private void launch(int projectileIndex)
     {
         if (Projectile != null)
         {
-            Object projectileObject = Instantiate(Projectile, positions[projectileCount], rotations[projectileCount]);
+            Object projectileObject = Instantiate(Projectile, positions[projectileIndex], rotations[projectileIndex]);
             if (projectileObject is GameObject)
             {
                 GameObject projectile = (GameObject)projectileObject;
