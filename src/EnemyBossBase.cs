@@ -650,9 +650,7 @@ public class EnemyBossBase : EnemyBase {
 		
         float targetAngle = finalTurnDirection.eulerAngles.y;
         float enemyAngle = Quaternion.LookRotation(enemyModel.transform.forward).eulerAngles.y;
-        float angleDelta = Mathf.DeltaAngle( targetAngle, enemyAngle );
-		
-		return angleDelta;
+		return Mathf.DeltaAngle( targetAngle, enemyAngle );
 	}
 	
 	
@@ -727,7 +725,6 @@ public class EnemyBossBase : EnemyBase {
 			modifiedAngle -= 360;
 		}
 		
-		AimQuadrant retQuadrant = GetAimQuadrant(modifiedAngle);
-		return retQuadrant;
+		return GetAimQuadrant(modifiedAngle);
 	}
 }

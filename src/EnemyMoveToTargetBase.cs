@@ -162,9 +162,7 @@ public class EnemyMoveToTargetBase : EnemyBase
 	 	
 	 	Quaternion a = Quaternion.LookRotation(vectorToTarget);
  		Quaternion b = Quaternion.LookRotation(enemyModel.transform.forward);
- 		float delta = Mathf.DeltaAngle(a.eulerAngles.y, b.eulerAngles.y);
- 		
- 		return delta;
+ 		return Mathf.DeltaAngle(a.eulerAngles.y, b.eulerAngles.y);
  	}
  	
  	float GetAngleToTarget(GameObject enemyModel, Vector3 target)

@@ -999,9 +999,7 @@ public class EnemyMultiplayerBase : EnemyBase {
 		Quaternion targetRotation = Quaternion.LookRotation(targetDirection);
 		
 		Quaternion enemyRotation = Quaternion.LookRotation(enemyModel.transform.forward);
-		float deltaAngle = Mathf.DeltaAngle(targetRotation.eulerAngles.y, enemyRotation.eulerAngles.y);
-		
-		return deltaAngle;
+		return Mathf.DeltaAngle(targetRotation.eulerAngles.y, enemyRotation.eulerAngles.y);
 	}
 	
 	float GetAngleToTarget(GameObject enemyModel, Vector3 target)
@@ -1085,9 +1083,7 @@ public class EnemyMultiplayerBase : EnemyBase {
 			targetAngle -= 360f;
 		}
 		
-		AimQuadrant facingQuadrant = GetAimQuadrant(targetAngle);
-		
-		return facingQuadrant;
+		return GetAimQuadrant(targetAngle);
 	}
 	
 	public void onMultiplayerShotFired()

@@ -522,9 +522,7 @@ public class EnemyOldBossBase : EnemyBase {
 		//Use quaternions to resolve the 180..-180 issue.
    		Quaternion lookRot = Quaternion.LookRotation(relPos);
  	  	Quaternion myRot = Quaternion.LookRotation(enemyModel.transform.forward);
-	    float signedAngle  = Mathf.DeltaAngle(lookRot.eulerAngles.y, myRot.eulerAngles.y);
-
-		return signedAngle;
+		return Mathf.DeltaAngle(lookRot.eulerAngles.y, myRot.eulerAngles.y);
 	}
 
 	private float GetAngleToTarget ( GameObject enemyModel, Vector3 target ) {
