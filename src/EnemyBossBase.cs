@@ -330,7 +330,7 @@ public class EnemyBossBase : EnemyBase {
 					case 1:
 						// move left
 						float currentToLeftDistance = Vector3.Distance(enemyModel.transform.position, leftTarget.position);
-						if (currentToLeftDistance >= 2f) {
+						if (currentToLeftDistance >= MIN_TURN_TO_TARGET_DISTANCE) {
 							directionTarget = leftTarget;
 						}
 						else {
@@ -341,7 +341,7 @@ public class EnemyBossBase : EnemyBase {
 					case 2:
 						// move right
 						float currentToRightDistance = Vector3.Distance(enemyModel.transform.position, rightTarget.position);
-						if (currentToRightDistance >= 2f) {
+						if (currentToRightDistance >= MIN_TURN_TO_TARGET_DISTANCE) {
 							directionTarget = rightTarget;
 						}
 						else {

@@ -1034,7 +1034,7 @@ public class EnemyController : MonoBehaviour {
 		float interval = shootInterval * shootIntervalModifier + randDelay + hitDelay + currentReloadDelay;
 
 		if (cardThrown) {
-			interval += 1.0f;
+			interval += THROW_CARD_DELAY;
 			cardThrown = false;
 		}
 
