@@ -950,7 +950,7 @@ public class CharacterAnimationScript : MonoBehaviour
 		pauseAim = true;
 	}
 
-	//this function causes the character to resume aiming after an aim was pauseAim
+	//this function causes the character to resume aiming after an aim was paused
 	public void ResumeAim ()
 	{
 		anim.SetBool ("StopAim", false);
