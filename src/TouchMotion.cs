@@ -175,7 +175,7 @@ public class TouchMotion : MonoBehaviour
 				if (hintDialogVisible)
 				{
 					// skip this touch, we don't want to allow strafe if hint dialog was visible
-					if ((((float)touch.position.y / Screen.height) > maxHintDialogTouchY))
+					if (((touch.position.y / Screen.height) > maxHintDialogTouchY))
 						continue;
 				}
 				

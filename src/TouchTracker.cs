@@ -43,8 +43,8 @@ public class TouchTracker
 		bool swipe = false;
 		// Positions become screen fractions so that every threshold works the same at any
 		// resolution.
-		float xPosition = (float)touch.position.x / Screen.width;
-		float yPosition = (float)touch.position.y / Screen.height;
+		float xPosition = touch.position.x / Screen.width;
+		float yPosition = touch.position.y / Screen.height;
 		
 		if (touch.phase == TouchPhase.Began)
 		{
