@@ -33,8 +33,7 @@ public class BulletItem : InventoryItem {
 
 	public DamageInfo getDamageInfo() {
 		// The damage type is stored as an int, which is what BulletCounter switches on.
-		DamageInfo damageInfo = new DamageInfo(bulletDamage, (int) damageType, hitEffect);
-		return damageInfo;
+		return new DamageInfo(bulletDamage, (int) damageType, hitEffect);
 	}
 
 	public DamageInfo.DamageType getDamageType() {

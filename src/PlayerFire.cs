@@ -289,8 +289,7 @@ public class PlayerFire : MonoBehaviour
 		Vector3 forward = transform.TransformDirection(Vector3.forward);
 		
 		if (Physics.Raycast (transform.position, forward, out hit, shotRange)) {
-			HitInfo hitInfo = new HitInfo(hit);
-			return hitInfo;
+			return new HitInfo(hit);
 		}
 		
 		return null;

@@ -612,9 +612,7 @@ public class PlayerMovement : MonoBehaviour {
 			turnAngle = newTarget.GetTurnIndicatorTarget();
 		}
 			
-		float angleDiff = Mathf.DeltaAngle(turnAngle, currentCameraAngle);
-
-		return angleDiff;
+		return Mathf.DeltaAngle(turnAngle, currentCameraAngle);
 	}
 
 	private float CalcNavigationArrowAngle() {
@@ -643,9 +641,7 @@ public class PlayerMovement : MonoBehaviour {
 			navigatingToEnemy = false;
 		}
 
-		float angleDiff = Mathf.DeltaAngle(navigationArrowAngle, currentCameraAngle);
-		
-		return angleDiff;
+		return Mathf.DeltaAngle(navigationArrowAngle, currentCameraAngle);
 	}
 	
 	private bool ReachedMovementTarget(float distanceToMovementTarget) {

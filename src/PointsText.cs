@@ -42,8 +42,7 @@ public class PointsText : MonoBehaviour
                  Color oldColor = pointsTextMesh.renderer.material.color;
                 pointsTextMesh.renderer.material.color = new Color(oldColor.r, oldColor.g, oldColor.b, pointsTextAlpha);
                 pointsTextYPos += 0.5f * Time.deltaTime;
-                Vector3 pos1 = new Vector3(transform.position.x, pointsTextYPos, transform.position.z);
-                transform.position = pos1;
+                transform.position = new Vector3(transform.position.x, pointsTextYPos, transform.position.z);
             }
             if (pointsTextAlpha <= 0)
             {
@@ -65,14 +64,12 @@ public class PointsText : MonoBehaviour
             if (pointsTextPos != null)
             {
                 pointsTextYPos = pointsTextPos.position.y;
-                Vector3 pos1 = new Vector3(pointsTextPos.position.x, pointsTextYPos, pointsTextPos.position.z);
-                transform.position = pos1;
+                transform.position = new Vector3(pointsTextPos.position.x, pointsTextYPos, pointsTextPos.position.z);
             }
             else
             {
                 pointsTextYPos = transform.position.y + 1.5f;
-                Vector3 pos1 = new Vector3(transform.position.x + 1, pointsTextYPos, transform.position.z - 1);
-                transform.position = pos1;
+                transform.position = new Vector3(transform.position.x + 1, pointsTextYPos, transform.position.z - 1);
                 Debug.Log("PointsTextPos is null");
             }
             pointsTextScale = new Vector3(pointsTextScale1, pointsTextScale1, pointsTextScale1);
