@@ -87,21 +87,21 @@ public class PlayerMovementTarget : MonoBehaviour
 
     public void EnableObjects()
     {
-        foreach (GameObject object1 in enableObjects)
+        foreach (GameObject objectToEnable in enableObjects)
         {
-            if (object1 != null)
+            if (objectToEnable != null)
             {
-                object1.SetActive(true);
+                objectToEnable.SetActive(true);
             }
         }
     }
     public void DisableObjects()
     {
-        foreach (GameObject object1 in disableObjects)
+        foreach (GameObject objectToDisable in disableObjects)
         {
-            if (object1 != null)
+            if (objectToDisable != null)
             {
-                object1.SetActive(false);
+                objectToDisable.SetActive(false);
             }
         }
     }

@@ -33,9 +33,9 @@ public class PointsText : MonoBehaviour
             transform.LookAt(playerObject.transform);
             transform.Rotate(new Vector3(0, 180, 0));
             pointsTextAlpha -= 0.4f * Time.deltaTime;
-            float pointsTextScale1 = Mathf.Lerp(POINTS_TEXT_CLOSE_SCALE, POINTS_TEXT_FAR_SCALE,
-                                                distanceToPlayer / 100);
-            pointsTextScale = new Vector3(pointsTextScale1, pointsTextScale1, pointsTextScale1);
+            float scale = Mathf.Lerp(POINTS_TEXT_CLOSE_SCALE, POINTS_TEXT_FAR_SCALE,
+                                     distanceToPlayer / 100);
+            pointsTextScale = new Vector3(scale, scale, scale);
             transform.localScale = pointsTextScale;
             if (pointsTextMesh != null)
             {
@@ -59,8 +59,8 @@ public class PointsText : MonoBehaviour
         if (playerObject != null && pointsTextMesh != null)
         {
             distanceToPlayer = Vector3.Distance(transform.position, playerObject.transform.position);
-            float pointsTextScale1 = Mathf.Lerp(POINTS_TEXT_CLOSE_SCALE, POINTS_TEXT_FAR_SCALE,
-                                                distanceToPlayer / 100);
+            float scale = Mathf.Lerp(POINTS_TEXT_CLOSE_SCALE, POINTS_TEXT_FAR_SCALE,
+                                     distanceToPlayer / 100);
             if (pointsTextPos != null)
             {
                 pointsTextYPos = pointsTextPos.position.y;
@@ -72,7 +72,7 @@ public class PointsText : MonoBehaviour
                 transform.position = new Vector3(transform.position.x + 1, pointsTextYPos, transform.position.z - 1);
                 Debug.Log("PointsTextPos is null");
             }
-            pointsTextScale = new Vector3(pointsTextScale1, pointsTextScale1, pointsTextScale1);
+            pointsTextScale = new Vector3(scale, scale, scale);
             transform.localScale = pointsTextScale;
 
             pointsTextMesh.text = text;

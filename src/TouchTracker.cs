@@ -132,8 +132,8 @@ public class TouchTracker
 		// strafeStarted before this frame's update, so a finger that ends a strafe never fires.
 		if (!strafeStarted && touch.phase == TouchPhase.Ended && !swipe)
 		{
-			float movement = Time.time - swipeStartTime;
-			if (movement > 0.03f && movement < 0.5f)
+			float touchDuration = Time.time - swipeStartTime;
+			if (touchDuration > 0.03f && touchDuration < 0.5f)
 				touchMotion.HandleTouch(xPosition, yPosition, hitInfo);
 		}
 		
