@@ -58,7 +58,7 @@ public class HealthMeter : MonoBehaviour {
 	/// </summary>
 	private float fadeTime = 0f;
 	
-	private int flashState = 0;
+	private int flashState = FLASH_STATE_OFF;
 	private float flashStartTime = 0f;
 	
 	// Use this for initialization

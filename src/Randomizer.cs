@@ -249,7 +249,7 @@ public class Randomizer : MonoBehaviour, ObjectMessageInterface
     {
         if (activatedObjectList.Contains(transmitter))
         {
-            if (messageCode == 1)
+            if (messageCode == EnemyBase.MSG_ENEMY_DIED)
             {
                 activatedObjectList.Remove(transmitter);
                 finishedObjects++;
