@@ -13,7 +13,7 @@ public class GunController : MonoBehaviour {
 	public float closeSpeed = -50f;
 	public float maxKickAngle = 10f;
 	
-	Vector3 gunRotation = new Vector3(Vector3.right.x, Vector3.right.y, Vector3.right.z);
+	Vector3 gunRotation = Vector3.right;
 	private float gunRotationTotal = 0;
 	
 	private enum GunState {

@@ -31,8 +31,8 @@ public class GunCylinder : MonoBehaviour {
 	public float rotateSpeed = 250f;
 	public float rotateAmount = 60f;
 	
-	private Vector3 cylinderRotation = new Vector3(Vector3.forward.x, Vector3.forward.y, Vector3.forward.z);
-	private Vector3 openRotation = new Vector3(Vector3.right.x, Vector3.right.y, Vector3.right.z);
+	private Vector3 cylinderRotation = Vector3.forward;
+	private Vector3 openRotation = Vector3.right;
 	
 	/// <summary>
 	/// One-based chamber index whose cumulative target angle the next spin stops at.
